@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Alnofen.Controls
+{
+    public class MyEntry:Entry
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alnofen.Core.UserAnalytics
+{
+    class LikeStatistics
+    {
+        public LikeStatistics()
+        {
+        }
+    }
+}
