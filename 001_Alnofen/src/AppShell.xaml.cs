@@ -2,8 +2,6 @@ using Alnofen.Controls;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Effects;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Alnofen.Helper;

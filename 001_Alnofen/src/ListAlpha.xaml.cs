@@ -86,7 +86,7 @@ namespace Alnofen.Views.PageViews
                 Thelist.SelectedItem = null;
                 var song = new SongItem { Identifier = hym.Identifier, Search = "" };
 
-                string serializedDSong = song.Serialize();
+                string serializedDSong = JsonSerialize.Serialize(song);
                 await AppShell.Goto(ShellRoutes.HymnViewlink, serializedDSong, "SerializedSession");
             }
         }

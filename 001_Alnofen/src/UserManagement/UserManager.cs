@@ -5,7 +5,6 @@ using Alnofen.Core.HymnManagement;
 using Alnofen.Core.LocalData;
 using Alnofen.Helper;
 using Alnofen.Models;
-using Plugin.Firebase.CloudMessaging;
 using Xamarin.Forms;
 
 namespace Alnofen.Core.UserManagement

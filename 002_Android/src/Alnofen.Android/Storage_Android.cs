@@ -10,11 +10,9 @@ using Android.OS;
 using Android.Content;
 using Android.Provider;
 using Xamarin.Forms;
-using Alnofen.DataAccess;
 using Alnofen.Droid;
 using SkiaSharp;
 using SkiaSharp.Views.Android;
-using Android.Media;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Storage_Android))]
 namespace Alnofen.Droid

@@ -4,9 +4,7 @@ using Alnofen.Core.LocalData;
 using Alnofen.Core.ServerDatabase;
 using System.Linq;
 using System.Threading.Tasks;
-using Alnofen.Object;
 using Alnofen.Models;
-using Plugin.LocalNotification;
 
 namespace Alnofen.Core.HymnManagement
 {

@@ -4,7 +4,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Alnofen.Services;
 using Alnofen.Helper;
-using Plugin.Firebase.Crashlytics;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using Plugin.Firebase.CloudMessaging;
 
 namespace Alnofen.Core.ImageSnap
 {

@@ -1,20 +1,16 @@
 using Alnofen.Controls;
 using Alnofen.Helpers;
 using Alnofen.Services;
-using Alnofen.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Alnofen.Views.PageViews
 {
-    [QueryProperty(nameof(SerializedSession), nameof(SerializedSession))]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HymnView : ContentPage
     {
-        public HymnView()
+        internal DataTemplate GroupTemplate()
         {
-            InitializeComponent();
-            HymnGroup.ItemTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 var cell = new ViewCell();
                 var gridview = new Grid
@@ -47,8 +43,8 @@ namespace Alnofen.Views.PageViews
                 cell.View = gridview;
                 return cell;
             });
-            PopulateGrp();
-            HymnsList.ItemTemplate = new DataTemplate(() =>
+        }
+        internal DataTemplate SongTemplate() => new DataTemplate(() =>
             {
                 var cell = new ViewCell();
 
@@ -98,6 +94,5 @@ namespace Alnofen.Views.PageViews
                 cell.View = gridview;
                 return cell;
             });
-        }
     }
 }

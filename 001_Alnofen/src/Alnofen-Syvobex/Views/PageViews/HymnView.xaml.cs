@@ -3,15 +3,11 @@
 
 using DIPS.Xamarin.UI.Controls.Sheet;
 using Alnofen.Controls;
-using Alnofen.ViewModels;
-using Alnofen.Views.ListViewCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Alnofen.Views.PageViews;
 
-[QueryProperty(nameof(SerializedSession), nameof(SerializedSession))]
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class HymnView : ContentPage
 {
     public static string CurrentIdentifier = "1";

@@ -6,11 +6,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using static Alnofen.Helper.JsonSerialize;
 using Xamarin.Essentials;
-using Alnofen.Constants;
 using Acr.UserDialogs;
 using Alnofen.Helper;
 using Alnofen.Models;
-using Plugin.LocalNotification;
 
 namespace Alnofen.Core.ServerDatabase
 {

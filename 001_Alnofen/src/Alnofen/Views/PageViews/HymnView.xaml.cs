@@ -7,10 +7,8 @@ using Alnofen.Core.InAppPurchases;
 using Alnofen.Core.LocalData;
 using Alnofen.Core.UserManagement;
 using Alnofen.Helper;
-using Alnofen.Interfaces;
 using Alnofen.Models;
 using Alnofen.Services;
-using Alnofen.ViewModels.PageViewModel;
 using DIPS.Xamarin.UI.Controls.Sheet;
 using System;
 using System.Collections.Generic;
@@ -18,7 +16,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Debug = Alnofen.Helper.Debug;
@@ -66,7 +63,7 @@ namespace Alnofen.Views.PageViews
             set
             {
                 FaveImagesource = value;
-                PropertyHasChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FavouriteImageSource)));
+                OnPropertyChanged(nameof(FavouriteImageSource));
             }
         }
 
@@ -76,7 +73,7 @@ namespace Alnofen.Views.PageViews
             set
             {
                 _faveLabel = value;
-                PropertyHasChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FavouriteLabel)));
+                OnPropertyChanged(nameof(FavouriteLabel));
             }
         }
 
@@ -86,7 +83,7 @@ namespace Alnofen.Views.PageViews
             set
             {
                 _selectallLabel = value;
-                PropertyHasChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectAllLabel)));
+                OnPropertyChanged(nameof(SelectAllLabel));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Android.Gms.Ads;
-using Android.Gms.Measurement.Internal;
 using CrossApp.Droid.Ads.Banner;
 using Alnofen.Controls;
 using Alnofen.Core.InAppPurchases;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alnofen.Core.Utility;
 using Alnofen.Helper;
 using Alnofen.Models;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using Alnofen.Controls;
 using Alnofen.Core.InAppPurchases;
 using Alnofen.Core.LifeCycle;
 using Alnofen.Core.LocalData;
-using Alnofen.Core.WebServices;
 using Alnofen.Helper;
 using Alnofen.Models;
 using Alnofen.Services;

@@ -1,0 +1,10 @@
+namespace Alnofen.Services
+{
+    /// <summary>
+    /// Posting to social media apps of the device
+    /// </summary>
+    public interface ISocialMediaConnect
+    {
+        void SendTwitterMessage(string text, string link = "");
+    }
+}

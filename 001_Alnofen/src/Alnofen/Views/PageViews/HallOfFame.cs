@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Alnofen.Views.PageViews
+{
+    public class HallOfFame : ContentPage
+    {
+        public HallOfFame()
+        {
+            Title = "Hall of Thanks";
+        }
+    }
+}

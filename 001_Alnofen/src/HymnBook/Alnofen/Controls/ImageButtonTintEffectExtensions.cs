@@ -1,0 +1,23 @@
+using Xamarin.Forms;
+
+namespace Alnofen.Controls
+{
+    public static class ImageButtonTintEffectExtensions
+    {
+        public static readonly BindableProperty TintColorProperty = BindableProperty.CreateAttached(
+        propertyName: "TintColor",
+        returnType: typeof(Color),
+        declaringType: typeof(ImageButtonTintEffectExtensions),
+        defaultValue: Color.Default);
+
+        public static Color GetTintColor(BindableObject view)
+        {
+            return (Color)view.GetValue(TintColorProperty);
+        }
+
+        public static void SetTintColor(BindableObject view, Color value)
+        {
+            view.SetValue(TintColorProperty, value);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Alnofen.Controls
+{
+    public class MyTabView : TabbedPage
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Alnofen.Controls
+{
+    public class TintImagebuttonEffect : RoutingEffect
+    {
+        public TintImagebuttonEffect() : base("Alnofen.TintImagebuttonEffect")
+        {
+        }
+    }
+}

@@ -1,0 +1,3 @@
+using Alnofen.Droid.DeviceInfo;
+
+[assembly: Xamarin.Forms.Dependency(typeof(SocialMediaConnectDroid))]

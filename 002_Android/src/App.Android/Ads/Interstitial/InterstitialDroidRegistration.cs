@@ -1,0 +1,3 @@
+using Alnofen.Droid.Ads.Interstitial;
+
+[assembly: Xamarin.Forms.Dependency(typeof(InterstitialDroid))]

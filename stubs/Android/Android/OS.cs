@@ -1,0 +1,59 @@
+// Stand-in for Android.OS (Mono.Android): bundles, the device's build (a current Android version), the power manager,
+// file descriptors and the public storage folders (in the device folder).
+using System.Collections.Generic;
+using Stubs.Phone;
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+
+        public void PutString(string key, string value) => strings[key] = value;
+
+        public string GetString(string key) => strings.TryGetValue(key, out var value) ? value : null;
+    }
+
+    public enum BuildVersionCodes
+    {
+        M = 23,
+        Q = 29,
+        Tiramisu = 33,
+    }
+
+    public static class Build
+    {
+        public static string Manufacturer => "unknown";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+        }
+    }
+
+    public class PowerManager : Java.Lang.Object
+    {
+        /// <summary>No app is on the battery-optimisation allow-list until the user puts it there.</summary>
+        public bool IsIgnoringBatteryOptimizations(string packageName) => false;
+    }
+
+    public class ParcelFileDescriptor : Java.Lang.Object
+    {
+        internal ParcelFileDescriptor(Java.IO.FileDescriptor fileDescriptor)
+        {
+            FileDescriptor = fileDescriptor;
+        }
+
+        public Java.IO.FileDescriptor FileDescriptor { get; }
+    }
+
+    public static class Environment
+    {
+        public static string DirectoryPictures => "Pictures";
+
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type)
+        {
+            return new Java.IO.File(System.IO.Path.Combine(Phone.DeviceFolder, type));
+        }
+    }
+}

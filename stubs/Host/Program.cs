@@ -1,0 +1,39 @@
+// The phone's part of starting Alnofen: Android creates MainActivity and runs its lifecycle (through the Android
+// stand-in's Instrumentation, as Android does), then the text screen shows the app and feeds it standard input.
+using System;
+using Android.App;
+using Stubs.Phone;
+
+namespace Alnofen.Host
+{
+    public static class Program
+    {
+        public static int Main()
+        {
+            Phone.BecomeMainThread();
+            var android = new Instrumentation();
+            Alnofen.Droid.MainActivity activity = null;
+            Screen.Sleep = () =>
+            {
+                android.CallActivityOnPause(activity);
+                android.CallActivityOnStop(activity);
+            };
+            Screen.Resume = () =>
+            {
+                android.CallActivityOnRestart(activity);
+                android.CallActivityOnStart(activity);
+                android.CallActivityOnResume(activity);
+            };
+            Screen.Back = () => activity.OnBackPressed();
+            Screen.Run(Console.In, Console.Out, () =>
+            {
+                activity = new Alnofen.Droid.MainActivity();
+                android.CallActivityOnCreate(activity, null);
+                android.CallActivityOnStart(activity);
+                android.CallActivityOnResume(activity);
+                Phone.RunPending();
+            });
+            return 0;
+        }
+    }
+}
