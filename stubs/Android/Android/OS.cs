@@ -23,7 +23,8 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Manufacturer => "unknown";
+        /// <summary>The phone's maker, the same that Xamarin.Essentials.DeviceInfo gives.</summary>
+        public static string Manufacturer => Xamarin.Essentials.DeviceInfo.Manufacturer;
 
         public static class VERSION
         {

@@ -242,7 +242,7 @@ namespace Stubs.Phone
                     break;
                 case CarouselView carousel:
                     var views = carousel.TemplatedItems;
-                    Add(items, e, depth, "carousel " + Name(carousel) + " (" + (carousel.Position + 1) + " of " + views.Count + ")");
+                    Add(items, e, depth, "carousel " + Name(carousel) + (views.Count == 0 ? " (no items)" : " (" + (carousel.Position + 1) + " of " + views.Count + ")"));
                     if (carousel.Position >= 0 && carousel.Position < views.Count)
                         Walk(views[carousel.Position], depth + 1, items);
                     break;
@@ -335,7 +335,13 @@ namespace Stubs.Phone
                 case "sleep": Hook(Sleep, "sleep"); break;
                 case "resume": Hook(Resume, "resume"); break;
                 case "answer":
-                    if (!Phone.Answer(rest)) output.WriteLine("no dialog is open");
+                    var dialog = Phone.CurrentDialog;
+                    if (dialog == null)
+                        output.WriteLine("no dialog is open");
+                    else if (!dialog.IsPrompt && !dialog.Buttons.Contains(rest) && rest != dialog.Accept && rest != dialog.Cancel)
+                        output.WriteLine("the dialog has no button " + rest);
+                    else
+                        Phone.Answer(rest);
                     break;
                 case "notify":
                     if (!Phone.TapNewestNotification()) output.WriteLine("no notification");
@@ -385,7 +391,8 @@ namespace Stubs.Phone
             }
             return found
                 ?? items.FirstOrDefault(i => fits(i.Element) && i.Text == key)?.Element
-                ?? items.FirstOrDefault(i => fits(i.Element) && string.Equals(i.Text?.Trim(), key, StringComparison.OrdinalIgnoreCase))?.Element;
+                ?? items.FirstOrDefault(i => fits(i.Element) && string.Equals(i.Text?.Trim(), key, StringComparison.OrdinalIgnoreCase))?.Element
+                ?? items.FirstOrDefault(i => fits(i.Element) && i.Text != null && i.Text.StartsWith(key, StringComparison.OrdinalIgnoreCase))?.Element;
         }
 
         /// <summary>A switch or check box in the same row or layout as the element with this text.</summary>
@@ -544,7 +551,7 @@ namespace Stubs.Phone
                 return;
             }
             var found = Find(items, parts[0], x => x is CarouselView || x is ListView);
-            if (found is CarouselView carousel)
+            if (found is CarouselView carousel && n >= 0 && n < carousel.TemplatedItems.Count)
                 carousel.Position = n;
             else if (found is ListView list && n >= 0 && n < list.TemplatedItems.Count)
                 list.ScrollTo(list.TemplatedItems[n].BindingContext, ScrollToPosition.Start, false);
@@ -574,12 +581,18 @@ namespace Stubs.Phone
                         return;
                     }
                 }
-                var content = shell.CurrentItem?.CurrentItem?.Items.FirstOrDefault(Named);
-                if (content != null)
-                {
-                    shell.CurrentItem.CurrentItem.CurrentItem = content;
-                    return;
-                }
+                foreach (var shellItem in shell.Items)
+                    foreach (var section in shellItem.Items)
+                    {
+                        var content = section.Items.FirstOrDefault(Named);
+                        if (content != null)
+                        {
+                            shell.CurrentItem = shellItem;
+                            shellItem.CurrentItem = section;
+                            section.CurrentItem = content;
+                            return;
+                        }
+                    }
             }
             var page = VisiblePage(out _);
             for (var e = (Element)page; e != null; e = e.Parent)

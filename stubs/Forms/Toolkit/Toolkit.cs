@@ -25,7 +25,6 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty TabIndicatorPlacementProperty = BindableProperty.Create(nameof(TabIndicatorPlacement), typeof(TabIndicatorPlacement), typeof(TabView), TabIndicatorPlacement.Bottom);
         public static readonly BindableProperty TabIndicatorColorProperty = BindableProperty.Create(nameof(TabIndicatorColor), typeof(Color), typeof(TabView), Color.Default);
         public static readonly BindableProperty TabStripBorderColorProperty = BindableProperty.Create(nameof(TabStripBorderColor), typeof(Color), typeof(TabView), Color.Default);
-        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabView), 0);
 
         public TabView()
         {
@@ -38,7 +37,6 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public TabIndicatorPlacement TabIndicatorPlacement { get => (TabIndicatorPlacement)GetValue(TabIndicatorPlacementProperty); set => SetValue(TabIndicatorPlacementProperty, value); }
         public Color TabIndicatorColor { get => (Color)GetValue(TabIndicatorColorProperty); set => SetValue(TabIndicatorColorProperty, value); }
         public Color TabStripBorderColor { get => (Color)GetValue(TabStripBorderColorProperty); set => SetValue(TabStripBorderColorProperty, value); }
-        public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
     }
 
     public class TabViewItem : ContentView

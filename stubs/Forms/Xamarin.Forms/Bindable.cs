@@ -39,7 +39,6 @@ namespace Xamarin.Forms
             DefaultValue = defaultValue;
             DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode;
             PropertyChanged = propertyChanged;
-            IsAttached = attached;
         }
 
         public string PropertyName { get; }
@@ -47,7 +46,6 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        internal bool IsAttached { get; }
         internal BindingPropertyChangedDelegate PropertyChanged { get; }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
@@ -75,8 +73,6 @@ namespace Xamarin.Forms
 
     public sealed class Binding : BindingBase
     {
-        public const string SelfPath = ".";
-
         public Binding()
         {
         }
@@ -143,11 +139,6 @@ namespace Xamarin.Forms
             return property.DefaultValue;
         }
 
-        public bool IsSet(BindableProperty property)
-        {
-            return slots.TryGetValue(property, out var slot) && (slot.Has[0] || slot.Has[1] || slot.Has[2]);
-        }
-
         public void SetValue(BindableProperty property, object value)
         {
             if (property == null) throw new ArgumentNullException(nameof(property));
@@ -174,13 +165,6 @@ namespace Xamarin.Forms
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
         {
             SetLayerBinding(targetProperty, Layer.Local, binding);
-        }
-
-        public void RemoveBinding(BindableProperty property)
-        {
-            if (!slots.TryGetValue(property, out var slot)) return;
-            slot.Bindings[(int)Layer.Local]?.Detach();
-            slot.Bindings[(int)Layer.Local] = null;
         }
 
         public static void SetInheritedBindingContext(BindableObject bindable, object value)
@@ -362,7 +346,6 @@ namespace Xamarin.Forms
             }
         }
 
-        internal bool HasDynamicResources => registeredForResources;
     }
 
     public static class BindableObjectExtensions

@@ -32,25 +32,15 @@ namespace Xamarin.Forms
         }
 
         public string StyleId { get; set; }
-        public string ClassId { get; set; }
-        public string AutomationId { get; set; }
 
         /// <summary>The element's children in the tree, in order (what the text screen walks).</summary>
         public IReadOnlyList<Element> LogicalChildren => logicalChildren;
 
         public IList<Effect> Effects => effects ?? (effects = new AttachedCollection<Effect>(e => e.Element = this, e => e.Element = null));
 
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
-
         public void SetDynamicResource(BindableProperty property, string key)
         {
             SetLayerDynamicResource(property, Layer.Local, key);
-        }
-
-        public void RemoveDynamicResource(BindableProperty property)
-        {
-            ClearLayer(property, Layer.Local);
         }
 
         public object FindByName(string name)
@@ -69,12 +59,10 @@ namespace Xamarin.Forms
 
         protected virtual void OnChildAdded(Element child)
         {
-            ChildAdded?.Invoke(this, new ElementEventArgs(child));
         }
 
         protected virtual void OnChildRemoved(Element child)
         {
-            ChildRemoved?.Invoke(this, new ElementEventArgs(child));
         }
 
         protected override void OnBindingContextChanged()
@@ -130,16 +118,6 @@ namespace Xamarin.Forms
                 if (e is Page p) return p;
             return null;
         }
-    }
-
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element)
-        {
-            Element = element;
-        }
-
-        public Element Element { get; }
     }
 
     /// <summary>Elements that can carry a Style and reach the navigation (Page, View, Shell items).</summary>
@@ -303,20 +281,15 @@ namespace Xamarin.Forms
     [ContentProperty("Setters")]
     public sealed class Style
     {
-        public Style()
-        {
-        }
-
         public Style(Type targetType)
         {
             TargetType = targetType;
         }
 
-        public Type TargetType { get; set; }
+        public Type TargetType { get; }
         public IList<Setter> Setters { get; } = new List<Setter>();
         public Style BasedOn { get; set; }
         public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
     }
 
     [ContentProperty("Value")]
@@ -457,13 +430,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty VisualStateGroupsProperty =
             BindableProperty.CreateAttached("VisualStateGroups", typeof(IList<VisualStateGroup>), typeof(VisualElement), null);
 
-        public static IList<VisualStateGroup> GetVisualStateGroups(VisualElement visualElement) =>
-            (IList<VisualStateGroup>)visualElement.GetValue(VisualStateGroupsProperty);
-
-        public static void SetVisualStateGroups(VisualElement visualElement, VisualStateGroupList value) =>
-            visualElement.SetValue(VisualStateGroupsProperty, value);
-
-        public static bool GoToState(VisualElement visualElement, string name) => true;
     }
 
     public class VisualStateGroupList : Collection<VisualStateGroup>
@@ -543,7 +509,6 @@ namespace Xamarin.Forms
         }
 
         public Element Element { get; internal set; }
-        public bool IsAttached => Element != null;
         public string ResolveId { get; protected set; }
     }
 
@@ -663,18 +628,6 @@ namespace Xamarin.Forms.Internals
     [AttributeUsage(AttributeTargets.All)]
     public sealed class PreserveAttribute : Attribute
     {
-        public bool AllMembers;
-        public bool Conditional;
-
-        public PreserveAttribute()
-        {
-        }
-
-        public PreserveAttribute(bool allMembers, bool conditional)
-        {
-            AllMembers = allMembers;
-            Conditional = conditional;
-        }
     }
 
     /// <summary>Renderer registrations ([assembly: ExportRenderer]) and the signal that a page is on screen, so that

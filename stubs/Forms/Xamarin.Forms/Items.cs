@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Forms' templated item views: DataTemplate/DataTemplateSelector, Cell/ViewCell, ListView
+// Stands in for Xamarin.Forms' templated item views: DataTemplate, Cell/ViewCell, ListView
 // (TemplatedItems built from ItemsSource through the template, selection, taps, ScrollTo), CarouselView and
 // SwipeView with its swipe items.
 using System;
@@ -29,52 +29,17 @@ namespace Xamarin.Forms
 
         public object CreateContent()
         {
-            if (this is DataTemplateSelector) throw new InvalidOperationException("Cannot call CreateContent directly on a DataTemplateSelector");
             return LoadTemplate?.Invoke();
         }
     }
 
-    public abstract class DataTemplateSelector : DataTemplate
-    {
-        public DataTemplate SelectTemplate(object item, BindableObject container)
-        {
-            var template = OnSelectTemplate(item, container);
-            while (template is DataTemplateSelector selector) template = selector.OnSelectTemplate(item, container);
-            return template;
-        }
-
-        protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
-    }
-
     internal static class Templates
     {
-        public static object Create(DataTemplate template, object item, BindableObject container)
-        {
-            if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, container);
-            return template?.CreateContent();
-        }
-
-        public static List<object> Flatten(IEnumerable source, bool grouped)
-        {
-            var items = new List<object>();
-            if (source == null) return items;
-            foreach (var item in source)
-            {
-                if (grouped && item is IEnumerable group && !(item is string))
-                    items.AddRange(group.Cast<object>());
-                else
-                    items.Add(item);
-            }
-            return items;
-        }
+        public static List<object> Items(IEnumerable source) => source?.Cast<object>().ToList() ?? new List<object>();
     }
 
     public abstract class Cell : Element
     {
-        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(Cell), true);
-
-        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
-
         public event EventHandler Tapped;
 
         protected virtual void OnTapped() => Tapped?.Invoke(this, EventArgs.Empty);
@@ -112,10 +77,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create(nameof(SeparatorColor), typeof(Color), typeof(ListView), Color.Default);
         public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create(nameof(SeparatorVisibility), typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
-        public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(ListViewSelectionMode), typeof(ListView), ListViewSelectionMode.Single);
-        public static readonly BindableProperty IsGroupingEnabledProperty = BindableProperty.Create(nameof(IsGroupingEnabled), typeof(bool), typeof(ListView), false,
-            propertyChanged: (b, o, n) => ((ListView)b).Rebuild());
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
@@ -129,13 +91,11 @@ namespace Xamarin.Forms
         public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
-        public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public ListViewSelectionMode SelectionMode { get => (ListViewSelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
-        public bool IsGroupingEnabled { get => (bool)GetValue(IsGroupingEnabledProperty); set => SetValue(IsGroupingEnabledProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
 
-        /// <summary>One cell per item (groups flattened, group headers left out), made through ItemTemplate.</summary>
+        /// <summary>One cell per item, made through ItemTemplate with the item as BindingContext.</summary>
         public IReadOnlyList<Cell> TemplatedItems => templatedItems;
 
         /// <summary>The item the list was last scrolled to (ScrollTo).</summary>
@@ -143,15 +103,11 @@ namespace Xamarin.Forms
 
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
-        public event EventHandler<ScrollToRequestedEventArgs> ScrollToRequested;
 
         public void ScrollTo(object item, ScrollToPosition position, bool animated)
         {
             ScrolledTo = item;
-            ScrollToRequested?.Invoke(this, new ScrollToRequestedEventArgs(item, position, animated));
         }
-
-        public void ScrollTo(object item, object group, ScrollToPosition position, bool animated) => ScrollTo(item, position, animated);
 
         /// <summary>The user tapped row <paramref name="index"/> (in TemplatedItems): selects it (unless SelectionMode
         /// is None) and raises ItemTapped.</summary>
@@ -182,11 +138,11 @@ namespace Xamarin.Forms
         void Rebuild()
         {
             foreach (var cell in templatedItems) RemoveLogicalChild(cell);
-            items = Templates.Flatten(ItemsSource, IsGroupingEnabled);
+            items = Templates.Items(ItemsSource);
             templatedItems = new List<Cell>();
             foreach (var item in items)
             {
-                var content = Templates.Create(ItemTemplate, item, this);
+                var content = ItemTemplate?.CreateContent();
                 var cell = content as Cell ?? new ViewCell { View = content as View ?? new Label { Text = item?.ToString() } };
                 cell.BindingContext = item;
                 templatedItems.Add(cell);
@@ -218,7 +174,6 @@ namespace Xamarin.Forms
         public IReadOnlyList<View> TemplatedItems => templatedItems;
 
         public event EventHandler<PositionChangedEventArgs> PositionChanged;
-        public event EventHandler<CurrentItemChangedEventArgs> CurrentItemChanged;
 
         void OnPositionChanged(int oldPosition, int newPosition)
         {
@@ -230,7 +185,6 @@ namespace Xamarin.Forms
         {
             var index = items.IndexOf(newItem);
             if (index >= 0) Position = index;
-            CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, newItem));
         }
 
         void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
@@ -245,11 +199,11 @@ namespace Xamarin.Forms
         void Rebuild()
         {
             foreach (var view in templatedItems) RemoveLogicalChild(view);
-            items = Templates.Flatten(ItemsSource, false);
+            items = Templates.Items(ItemsSource);
             templatedItems = new List<View>();
             foreach (var item in items)
             {
-                var view = Templates.Create(ItemTemplate, item, this) as View ?? new Label { Text = item?.ToString() };
+                var view = ItemTemplate?.CreateContent() as View ?? new Label { Text = item?.ToString() };
                 view.BindingContext = item;
                 templatedItems.Add(view);
                 AddLogicalChild(view);
@@ -332,11 +286,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty RightItemsProperty = BindableProperty.Create(nameof(RightItems), typeof(SwipeItems), typeof(SwipeView), null,
             propertyChanged: (b, o, n) => ((Element)b).SwapChild((Element)o, (Element)n));
-        public static readonly BindableProperty LeftItemsProperty = BindableProperty.Create(nameof(LeftItems), typeof(SwipeItems), typeof(SwipeView), null,
-            propertyChanged: (b, o, n) => ((Element)b).SwapChild((Element)o, (Element)n));
 
         public SwipeItems RightItems { get => (SwipeItems)GetValue(RightItemsProperty); set => SetValue(RightItemsProperty, value); }
-        public SwipeItems LeftItems { get => (SwipeItems)GetValue(LeftItemsProperty); set => SetValue(LeftItemsProperty, value); }
     }
 
     public class SwipeItemView : ContentView, ISwipeItem
@@ -344,22 +295,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(SwipeItemView), null);
 
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-
-        public event EventHandler<EventArgs> Invoked;
-
-        /// <summary>The user tapped this swipe item.</summary>
-        public void OnInvoked() => Invoked?.Invoke(this, EventArgs.Empty);
-    }
-
-    public class SwipeItem : Element, ISwipeItem
-    {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(SwipeItem), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(SwipeItem), null);
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(SwipeItem), true);
-
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
 
         public event EventHandler<EventArgs> Invoked;
 

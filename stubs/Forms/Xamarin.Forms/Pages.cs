@@ -49,6 +49,8 @@ namespace Xamarin.Forms
                 if (mainPage != null) RemoveLogicalChild(mainPage);
                 mainPage = value;
                 if (value != null) AddLogicalChild(value);
+                // The platform draws the new main page at once: a Shell's current page is made now, before OnStart.
+                (value as Shell)?.VisiblePage();
                 Refresh();
             }
         }
@@ -100,14 +102,9 @@ namespace Xamarin.Forms
         IReadOnlyList<Page> ModalStack { get; }
         IReadOnlyList<Page> NavigationStack { get; }
         Task PushAsync(Page page);
-        Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
-        Task PopToRootAsync();
         Task PushModalAsync(Page page);
-        Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
-        Task<Page> PopModalAsync(bool animated);
     }
 
     /// <summary>Navigation as seen from an element: modal pages go on the application's modal stack, pushed pages on
@@ -136,32 +133,17 @@ namespace Xamarin.Forms
         public IReadOnlyList<Page> NavigationStack =>
             (IReadOnlyList<Page>)Shell?.CurrentItem?.CurrentItem?.NavigationStack ?? new List<Page>();
 
-        public Task PushAsync(Page page) => PushAsync(page, true);
-
-        public Task PushAsync(Page page, bool animated)
+        public Task PushAsync(Page page)
         {
             var section = Shell?.CurrentItem?.CurrentItem;
-            if (section == null) return PushModalAsync(page, animated);
+            if (section == null) return PushModalAsync(page);
             section.Push(page);
             return Task.CompletedTask;
         }
 
-        public Task<Page> PopAsync() => PopAsync(true);
+        public Task<Page> PopAsync() => Task.FromResult(Shell?.CurrentItem?.CurrentItem?.Pop());
 
-        public Task<Page> PopAsync(bool animated) => Task.FromResult(Shell?.CurrentItem?.CurrentItem?.Pop());
-
-        public Task PopToRootAsync()
-        {
-            var section = Shell?.CurrentItem?.CurrentItem;
-            while (section != null && section.Pop() != null)
-            {
-            }
-            return Task.CompletedTask;
-        }
-
-        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
-
-        public Task PushModalAsync(Page page, bool animated)
+        public Task PushModalAsync(Page page)
         {
             var app = Application.Current;
             app.ModalStack.Add(page);
@@ -170,9 +152,7 @@ namespace Xamarin.Forms
             return Task.CompletedTask;
         }
 
-        public Task<Page> PopModalAsync() => PopModalAsync(true);
-
-        public Task<Page> PopModalAsync(bool animated) => Task.FromResult(PopModal());
+        public Task<Page> PopModalAsync() => Task.FromResult(PopModal());
 
         internal static Page PopModal()
         {
@@ -189,17 +169,12 @@ namespace Xamarin.Forms
     public class Page : VisualElement, IElementConfiguration<Page>
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
 
         bool hasAppeared;
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
 
-        /// <summary>True while the page is on screen (between Appearing and Disappearing).</summary>
-        public bool HasAppeared => hasAppeared;
+        internal bool HasAppeared => hasAppeared;
 
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
@@ -267,7 +242,7 @@ namespace Xamarin.Forms
         }
 
         public Task<string> DisplayPromptAsync(string title, string message, string accept = "OK", string cancel = "Cancel",
-            string placeholder = null, int maxLength = -1, Keyboard keyboard = default(Keyboard), string initialValue = "")
+            string placeholder = null)
         {
             var dialog = new Dialog
             {
@@ -276,8 +251,7 @@ namespace Xamarin.Forms
                 Accept = accept,
                 Cancel = cancel,
                 IsPrompt = true,
-                Placeholder = placeholder,
-                Text = initialValue
+                Placeholder = placeholder
             };
             dialog.Buttons.Add(accept);
             dialog.Buttons.Add(cancel);
@@ -310,7 +284,12 @@ namespace Xamarin.Forms
         protected MultiPage()
         {
             children = new ElementCollection<T>(this);
-            ChildAdded += (s, e) => { if (currentPage == null && e.Element is T page) CurrentPage = page; };
+        }
+
+        protected override void OnChildAdded(Element child)
+        {
+            base.OnChildAdded(child);
+            if (currentPage == null && child is T page) CurrentPage = page;
         }
 
         public IList<T> Children => children;
@@ -355,8 +334,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty HasNavigationBarProperty =
             BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
 
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
     }

@@ -36,31 +36,22 @@ namespace Xamarin.Forms
             Location = new Uri(Original, UriKind.RelativeOrAbsolute);
         }
 
-        public ShellNavigationState(Uri location)
-        {
-            Original = location.OriginalString;
-            Location = location;
-        }
-
         internal string Original { get; }
         public Uri Location { get; }
 
         public static implicit operator ShellNavigationState(string value) => new ShellNavigationState(value);
-        public static implicit operator ShellNavigationState(Uri uri) => new ShellNavigationState(uri);
     }
 
     public class BaseShellItem : NavigableElement
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(BaseShellItem), null);
         public static readonly BindableProperty IconProperty = BindableProperty.Create(nameof(Icon), typeof(ImageSource), typeof(BaseShellItem), null);
-        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(BaseShellItem), true);
 
         static int generated;
         string route;
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public ImageSource Icon { get => (ImageSource)GetValue(IconProperty); set => SetValue(IconProperty, value); }
-        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
 
         /// <summary>The route given in XAML, or one made up as XF does ("D_FAULT_...").</summary>
         public string Route
@@ -68,8 +59,6 @@ namespace Xamarin.Forms
             get => route ?? (route = "D_FAULT_" + GetType().Name + (generated++));
             set => route = value;
         }
-
-        internal bool HasExplicitRoute(string name) => route == name;
 
         internal Shell Shell
         {
@@ -297,7 +286,6 @@ namespace Xamarin.Forms
     public class Shell : Page, IShellParent
     {
         public static readonly BindableProperty NavBarIsVisibleProperty = BindableProperty.CreateAttached("NavBarIsVisible", typeof(bool), typeof(Shell), true);
-        public static readonly BindableProperty TabBarIsVisibleProperty = BindableProperty.CreateAttached("TabBarIsVisible", typeof(bool), typeof(Shell), true);
         public static readonly BindableProperty PresentationModeProperty = BindableProperty.CreateAttached("PresentationMode", typeof(PresentationMode), typeof(Shell), PresentationMode.Animated);
         public static new readonly BindableProperty BackgroundColorProperty = BindableProperty.CreateAttached("BackgroundColor", typeof(Color), typeof(Shell), Color.Default);
         public static readonly BindableProperty ForegroundColorProperty = BindableProperty.CreateAttached("ForegroundColor", typeof(Color), typeof(Shell), Color.Default);
@@ -336,10 +324,6 @@ namespace Xamarin.Forms
         /// <summary>The page on screen: the top modal page, else the top page of the current section.</summary>
         public Page CurrentPage => Application.Current?.ModalStack.LastOrDefault() ?? VisiblePage();
 
-        public ShellNavigationState CurrentState =>
-            new ShellNavigationState("//" + string.Join("/", new BaseShellItem[] { currentItem, currentItem?.CurrentItem, currentItem?.CurrentItem?.CurrentItem }
-                .Where(i => i != null).Select(i => i.Route)));
-
         internal Page VisiblePage() => currentItem?.CurrentItem?.TopPage;
 
         internal void Changed()
@@ -372,10 +356,7 @@ namespace Xamarin.Forms
             return false;
         }
 
-        public static bool GetNavBarIsVisible(BindableObject obj) => (bool)obj.GetValue(NavBarIsVisibleProperty);
-        public static void SetNavBarIsVisible(BindableObject obj, bool value) => obj.SetValue(NavBarIsVisibleProperty, value);
         public static PresentationMode GetPresentationMode(BindableObject obj) => (PresentationMode)obj.GetValue(PresentationModeProperty);
-        public static void SetPresentationMode(BindableObject obj, PresentationMode value) => obj.SetValue(PresentationModeProperty, value);
 
         public Task GoToAsync(ShellNavigationState state) => GoToAsync(state, true);
 

@@ -23,10 +23,6 @@ namespace Xamarin.Forms
             isDefault = false;
         }
 
-        public Color(double r, double g, double b) : this(r, g, b, 1)
-        {
-        }
-
         Color(bool isDefault)
         {
             R = G = B = A = -1;
@@ -44,12 +40,8 @@ namespace Xamarin.Forms
         public static Color Default => new Color(true);
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
 
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-        public Color WithAlpha(double alpha) => new Color(R, G, B, alpha);
 
         public static Color FromHex(string hex)
         {
@@ -115,20 +107,9 @@ namespace Xamarin.Forms
         public static readonly Color Black = FromRgb(0, 0, 0);
         public static readonly Color Gray = FromRgb(128, 128, 128);
         public static readonly Color LightGray = FromRgb(211, 211, 211);
-        public static readonly Color DarkGray = FromRgb(169, 169, 169);
         public static readonly Color Purple = FromRgb(128, 0, 128);
-        public static readonly Color Red = FromRgb(255, 0, 0);
-        public static readonly Color Green = FromRgb(0, 128, 0);
-        public static readonly Color Blue = FromRgb(0, 0, 255);
         public static readonly Color LightBlue = FromRgb(173, 216, 230);
         public static readonly Color GhostWhite = FromRgb(248, 248, 255);
-        public static readonly Color WhiteSmoke = FromRgb(245, 245, 245);
-        public static readonly Color Yellow = FromRgb(255, 255, 0);
-        public static readonly Color Orange = FromRgb(255, 165, 0);
-        public static readonly Color Gold = FromRgb(255, 215, 0);
-        public static readonly Color Silver = FromRgb(192, 192, 192);
-        public static readonly Color Brown = FromRgb(165, 42, 42);
-        public static readonly Color Pink = FromRgb(255, 192, 203);
     }
 
     public abstract class Brush : Element
@@ -173,8 +154,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
 
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
 
@@ -241,9 +220,6 @@ namespace Xamarin.Forms
 
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
 
         public static GridLength Auto => new GridLength(1, GridUnitType.Auto);
         public static GridLength Star => new GridLength(1, GridUnitType.Star);
@@ -375,13 +351,6 @@ namespace Xamarin.Forms
         ModalNotAnimated = NotAnimated | Modal
     }
 
-    public class Keyboard
-    {
-        public static Keyboard Default { get; } = new Keyboard();
-        public static Keyboard Text { get; } = new Keyboard();
-        public static Keyboard Numeric { get; } = new Keyboard();
-    }
-
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(string oldTextValue, string newTextValue)
@@ -452,18 +421,6 @@ namespace Xamarin.Forms
         public int CurrentPosition { get; }
     }
 
-    public class CurrentItemChangedEventArgs : EventArgs
-    {
-        public CurrentItemChangedEventArgs(object previousItem, object currentItem)
-        {
-            PreviousItem = previousItem;
-            CurrentItem = currentItem;
-        }
-
-        public object PreviousItem { get; }
-        public object CurrentItem { get; }
-    }
-
     public class TappedEventArgs : EventArgs
     {
         public TappedEventArgs(object parameter)
@@ -474,27 +431,9 @@ namespace Xamarin.Forms
         public object Parameter { get; }
     }
 
-    public class ScrollToRequestedEventArgs : EventArgs
-    {
-        public ScrollToRequestedEventArgs(object item, ScrollToPosition position, bool shouldAnimate)
-        {
-            Item = item;
-            Position = position;
-            ShouldAnimate = shouldAnimate;
-        }
-
-        public object Item { get; }
-        public ScrollToPosition Position { get; }
-        public bool ShouldAnimate { get; }
-    }
-
     public abstract class ImageSource : Element
     {
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-
-        public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
-
-        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = _ => Task.FromResult(stream()) };
 
         public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
         {
@@ -511,10 +450,8 @@ namespace Xamarin.Forms
         public static implicit operator ImageSource(string source)
         {
             if (source == null) return null;
-            return Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
+            return Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? new UriImageSource { Uri = uri } : FromFile(source);
         }
-
-        public static implicit operator ImageSource(Uri uri) => uri == null ? null : FromUri(uri);
     }
 
     public sealed class FileImageSource : ImageSource
@@ -522,9 +459,6 @@ namespace Xamarin.Forms
         public string File { get; set; }
         public override bool IsEmpty => string.IsNullOrEmpty(File);
         public override string ToString() => "File: " + File;
-
-        public static implicit operator FileImageSource(string file) => (FileImageSource)FromFile(file);
-        public static implicit operator string(FileImageSource file) => file?.File;
     }
 
     public sealed class UriImageSource : ImageSource
@@ -547,7 +481,6 @@ namespace Xamarin.Forms
         public const string iOS = "iOS";
         public const string Android = "Android";
         public const string UWP = "UWP";
-        public const string macOS = "macOS";
 
         public static string RuntimePlatform => Android;
 
@@ -570,14 +503,6 @@ namespace Xamarin.Forms
                 default: return targetElementType == typeof(Button) ? 14 : 14;
             }
         }
-
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
-    }
-
-    public enum DependencyFetchTarget
-    {
-        GlobalInstance,
-        NewInstance
     }
 
     /// <summary>Registered platform implementations; Get&lt;T&gt; gives one shared instance per registered type.</summary>
@@ -587,7 +512,7 @@ namespace Xamarin.Forms
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
         static bool scanned;
 
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (registered)
             {
@@ -601,7 +526,6 @@ namespace Xamarin.Forms
                     type = registered.FirstOrDefault(t => typeof(T).IsAssignableFrom(t));
                 }
                 if (type == null) return null;
-                if (fetchTarget == DependencyFetchTarget.NewInstance) return (T)Activator.CreateInstance(type);
                 if (!instances.TryGetValue(type, out var instance))
                     instances[type] = instance = Activator.CreateInstance(type);
                 return (T)instance;
@@ -609,8 +533,6 @@ namespace Xamarin.Forms
         }
 
         public static void Register<T>() where T : class => Register(typeof(T));
-
-        public static void Register<T, TImpl>() where T : class where TImpl : class, T => Register(typeof(TImpl));
 
         public static void Register(Type implementorType)
         {
@@ -659,16 +581,10 @@ namespace Xamarin.Forms
 
     public static class ViewExtensions
     {
-        public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null)
+        public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250)
         {
             view.Scale = scale;
             return Task.FromResult(true);
         }
-
-    }
-
-    public class Easing
-    {
-        public static readonly Easing Linear = new Easing();
     }
 }

@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Alnofen.Tests
+{
+    /// <summary>Starts Alnofen as the README does (the host program launching MainActivity) on a device folder and a
+    /// server file of the test's own, pipes a script of screen commands in, and gives back what the screen printed.</summary>
+    public sealed class HostRun
+    {
+        public string Folder { get; } = Directory.CreateTempSubdirectory("alnofen-test-").FullName;
+        public string DeviceFolder => Path.Combine(Folder, "device");
+        public string ServerFile => Path.Combine(Folder, "server.json");
+
+        /// <param name="server">the server file's content; null copies the sample server.</param>
+        public HostRun(string server = null)
+        {
+            Directory.CreateDirectory(DeviceFolder);
+            if (server == null)
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "server-sample.json"), ServerFile);
+            else
+                File.WriteAllText(ServerFile, server);
+        }
+
+        /// <summary>Runs the app once with these commands (one a line); `quit` is added at the end.</summary>
+        public string Run(params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Alnofen.Host.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            start.Environment["ALNOFEN_DEVICE_DIR"] = DeviceFolder;
+            start.Environment["ALNOFEN_SERVER_FILE"] = ServerFile;
+            using var process = Process.Start(start);
+            var error = process.StandardError.ReadToEndAsync();
+            foreach (var command in commands)
+                process.StandardInput.WriteLine(command);
+            process.StandardInput.WriteLine("quit");
+            process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000))
+                process.Kill();
+            return output + error.Result;
+        }
+    }
+}
