@@ -111,6 +111,7 @@ namespace Acr.UserDialogs
             public void ShowLoading(string title = null)
             {
                 Phone.Loading = title ?? "";
+                Phone.Log("loading shown: " + Phone.Loading);
             }
 
             public void HideLoading()

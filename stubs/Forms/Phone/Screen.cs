@@ -79,7 +79,7 @@ namespace Stubs.Phone
             var last = DateTime.UtcNow;
             while (DateTime.UtcNow - start < TimeSpan.FromSeconds(20))
             {
-                var ran = false;
+                var ran = true; // stays true when the posted work threw
                 Guard(() => ran = Phone.RunOne(50));
                 if (ran)
                 {
@@ -162,10 +162,18 @@ namespace Stubs.Phone
             else
             {
                 output.WriteLine("page: " + (string.IsNullOrEmpty(page.Title) ? "" : page.Title + " ") + "(" + page.GetType().Name + ")");
-                foreach (var item in Visible(page))
-                    if (item.Line != null)
-                        foreach (var text in item.Line.Split('\n'))
-                            output.WriteLine(new string(' ', 2 * item.Depth + 2) + text.TrimEnd('\r'));
+                PrintItems(Visible(page));
+                // The other tabs of a tabbed page sit beside it, a swipe away: shown after it, the current tab's names win.
+                if (page.Parent is TabbedPage tabbed)
+                    foreach (var other in tabbed.Children.Where(c => c != page))
+                    {
+                        output.WriteLine("beside: " + other.Title + " (" + other.GetType().Name + ")");
+                        var current = new Dictionary<Element, string>(names);
+                        PrintItems(Visible(other));
+                        names.Clear();
+                        foreach (var pair in current)
+                            names[pair.Key] = pair.Value;
+                    }
             }
             if (Phone.Loading != null)
                 output.WriteLine("loading: " + Phone.Loading);
@@ -187,6 +195,14 @@ namespace Stubs.Phone
                 output.WriteLine("device: " + line);
         }
 
+        static void PrintItems(List<Item> items)
+        {
+            foreach (var item in items)
+                if (item.Line != null)
+                    foreach (var text in item.Line.Split('\n'))
+                        output.WriteLine(new string(' ', 2 * item.Depth + 2) + text.TrimEnd('\r'));
+        }
+
         static void Add(List<Item> items, Element element, int depth, string line, string text = null)
         {
             items.Add(new Item { Element = element, Depth = depth, Line = line, Text = text });
@@ -206,7 +222,9 @@ namespace Stubs.Phone
                     break;
                 case Button button:
                     var caption = !string.IsNullOrEmpty(button.Text) ? button.Text : Name(button);
-                    Add(items, e, depth, "[" + caption + "]", caption);
+                    // A button without text (a marker) shows its colour.
+                    var colour = string.IsNullOrEmpty(button.Text) && !button.BackgroundColor.IsDefault ? " " + button.BackgroundColor.ToHex() : "";
+                    Add(items, e, depth, "[" + caption + colour + "]", caption);
                     break;
                 case ImageButton imageButton:
                     var image = Source(imageButton.Source);
@@ -222,10 +240,10 @@ namespace Stubs.Phone
                     Add(items, e, depth, "entry " + Name(entry) + ": " + Input(entry.Text, entry.Placeholder), entry.Placeholder);
                     break;
                 case Switch toggle:
-                    Add(items, e, depth, (toggle.IsToggled ? "[x] " : "[ ] ") + "switch " + Name(toggle));
+                    Add(items, e, depth, (toggle.IsToggled ? "[x] switch " : "[ ] switch ") + Name(toggle));
                     break;
                 case CheckBox check:
-                    Add(items, e, depth, (check.IsChecked ? "[x] " : "[ ] ") + "check " + Name(check));
+                    Add(items, e, depth, ((check.IsChecked ? "[x] " : "[ ] ") + Name(check)).Trim());
                     break;
                 case ListView list:
                     var cells = list.TemplatedItems;
@@ -312,6 +330,12 @@ namespace Stubs.Phone
             var word = parts[0];
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
             var items = Visible(VisiblePage(out _));
+            var touches = new[] { "tap", "type", "search", "toggle", "select", "swipe", "scroll", "tab" };
+            if (Phone.CurrentDialog != null && touches.Contains(word))
+            {
+                output.WriteLine("a dialog is open: answer it first");
+                return;
+            }
             switch (word)
             {
                 case "tap": Tap(items, rest); break;

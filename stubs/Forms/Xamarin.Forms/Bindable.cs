@@ -314,13 +314,13 @@ namespace Xamarin.Forms
                     if (w.Binding.Source == null) w.Apply(now);
                 OnBindingContextChanged();
             }
-            property.PropertyChanged?.Invoke(this, old, now);
-            OnPropertyChanged(property.PropertyName);
             if (slots.TryGetValue(property, out var slot))
             {
                 foreach (var b in slot.Bindings)
                     b?.PushBack(now);
             }
+            property.PropertyChanged?.Invoke(this, old, now);
+            OnPropertyChanged(property.PropertyName);
         }
 
         internal virtual bool TryFindResource(string key, out object value)
