@@ -90,6 +90,7 @@ namespace Plugin.LocalNotification
             {
                 lock (requests) requests.Clear();
                 lock (Phone.Notifications) Phone.Notifications.Clear();
+                Phone.Log("notifications cancelled");
                 return true;
             }
 

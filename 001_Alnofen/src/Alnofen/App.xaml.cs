@@ -151,7 +151,7 @@ namespace Alnofen
 
             //update in app purchases
             PurchaseProduct.CheckAllPendingTransations();
-            if (!PurchaseManager.InterstitialAdRemovalPurchaseIsActive() || !PurchaseManager.AdRemovalLocalPurchaseIsActive())
+            if (!PurchaseManager.InterstitialAdRemovalPurchaseIsActive() && !PurchaseManager.AdRemovalLocalPurchaseIsActive())
             {
                 DependencyService.Get<IAdInterstitial>().Load(Common.InterstitialUnitID).ConfigureAwait(false);
             }

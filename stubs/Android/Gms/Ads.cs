@@ -1,7 +1,8 @@
 // Stand-in for Google Mobile Ads (Xamarin.GooglePlayServices.Ads): a plain stand-in. Every request loads a blank ad;
 // a banner that loads puts "banner ad loaded" on the screen, and a full-screen ad that is shown puts "full-screen ad
-// shown" there and closes. The obfuscated internals that the app reaches through JNI (AdRequest.zzds, zzakj.zza)
-// are here under their [Register] names, and load an interstitial as InterstitialAd.load does.
+// shown" there and closes; a native ad put in a NativeAdView puts "native ad shown" there and counts its impression
+// (once per ad) with the loader's listener. The obfuscated internals that the app reaches through JNI (AdRequest.zzds,
+// zzakj.zza) are here under their [Register] names, and load an interstitial as InterstitialAd.load does.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -180,7 +181,7 @@ namespace Android.Gms.Ads
         {
             Phone.Post(() =>
             {
-                var ad = new Android.Gms.Ads.NativeAd.NativeAd();
+                var ad = new Android.Gms.Ads.NativeAd.NativeAd(builder.Listener);
                 builder.NativeListener?.OnNativeAdLoaded(ad);
                 builder.Listener?.OnAdLoaded();
             });
@@ -235,13 +236,39 @@ namespace Android.Gms.Ads.NativeAd
     /// <summary>A blank native ad.</summary>
     public class NativeAd : Java.Lang.Object
     {
-        internal NativeAd()
+        readonly AdListener listener;
+        bool impressed;
+
+        internal NativeAd(AdListener listener)
         {
+            this.listener = listener;
+        }
+
+        /// <summary>The first time the ad is seen, the loader's listener hears of its impression.</summary>
+        internal void Shown()
+        {
+            Phone.Log("native ad shown");
+            if (impressed) return;
+            impressed = true;
+            listener?.OnAdImpression();
         }
 
         public interface IOnNativeAdLoadedListener
         {
             void OnNativeAdLoaded(NativeAd p0);
+        }
+    }
+
+    /// <summary>The view that shows a native ad.</summary>
+    public class NativeAdView : Android.Views.ViewGroup
+    {
+        public NativeAdView(Android.Content.Context context) : base(context)
+        {
+        }
+
+        public void SetNativeAd(NativeAd ad)
+        {
+            ad.Shown();
         }
     }
 }

@@ -216,7 +216,7 @@ namespace Stubs.Phone
             switch (e)
             {
                 case Label label:
-                    var text = label.TextType == TextType.Html ? Regex.Replace(label.Text ?? "", "<[^>]*>", "") : label.Text;
+                    var text = label.TextType == TextType.Html ? Regex.Replace(Regex.Replace(label.Text ?? "", "</?(strong|b)\\b[^>]*>", "*"), "<[^>]*>", "") : label.Text;
                     if (!string.IsNullOrEmpty(text))
                         Add(items, e, depth, text, text);
                     break;
@@ -247,7 +247,8 @@ namespace Stubs.Phone
                     break;
                 case ListView list:
                     var cells = list.TemplatedItems;
-                    Add(items, e, depth, "list " + Name(list) + " (" + cells.Count + " items)");
+                    var top = cells.ToList().FindIndex(c => c.BindingContext != null && c.BindingContext == list.ScrolledTo);
+                    Add(items, e, depth, "list " + Name(list) + " (" + cells.Count + " items" + (top > 0 ? ", scrolled to #" + top : "") + ")");
                     Walk(list.Header as Element, depth + 1, items);
                     for (var i = 0; i < cells.Count; i++)
                     {
@@ -478,7 +479,6 @@ namespace Stubs.Phone
 
         static void TapRow(ListView list, int index)
         {
-            list.SelectedItem = list.TemplatedItems[index].BindingContext;
             list.NotifyRowTapped(index);
         }
 

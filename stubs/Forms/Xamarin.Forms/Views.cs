@@ -421,8 +421,11 @@ namespace Xamarin.Forms
 
         public event EventHandler Clicked;
 
-        /// <summary>The user tapped the button.</summary>
-        public void SendClicked() => Clicked?.Invoke(this, EventArgs.Empty);
+        /// <summary>The user tapped the button (a disabled one does nothing).</summary>
+        public void SendClicked()
+        {
+            if (IsEnabled) Clicked?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     public class ImageButton : View
@@ -441,8 +444,11 @@ namespace Xamarin.Forms
 
         public event EventHandler Clicked;
 
-        /// <summary>The user tapped the image button.</summary>
-        public void SendClicked() => Clicked?.Invoke(this, EventArgs.Empty);
+        /// <summary>The user tapped the image button (a disabled one does nothing).</summary>
+        public void SendClicked()
+        {
+            if (IsEnabled) Clicked?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     public class Image : View

@@ -147,6 +147,7 @@ namespace Alnofen.Core.InAppPurchases
                 }
                 else if (purchase.State == PurchaseState.Restored)
                 {
+                    StateOfPurchase = purchase.State;
                     await billing.AcknowledgePurchaseAsync(purchase.PurchaseToken);
                     await UserDiologs.Alert("Purchase Restored Successfully", "Your purchase restoration was completed. Thank you for your showing support", page, "Ok");
                 }

@@ -92,7 +92,8 @@ namespace Alnofen.Core.Search
         }
 
         /// <summary>
-        /// The words of the phrase that can be searched for
+        /// The words of the phrase; a word left empty by its punctuation is kept and finds nothing,
+        /// as SearchView's OrganiseList marks every typed word in the results
         /// </summary>
         private List<word> GetSearchWords(string searchPhrase)
         {
@@ -100,11 +101,11 @@ namespace Alnofen.Core.Search
             {
                 return new List<word>();
             }
-            return new line(searchPhrase).getWords().Where(x => x.isQueryable()).ToList();
+            return new line(searchPhrase).getWords();
         }
 
         /// <summary>
-        /// true if every search word is found in a word of the line
+        /// true if every search word is found in a word of the line (line.Search finds no empty word)
         /// </summary>
         private bool HoldsAll(line text, List<word> searchWords)
         {

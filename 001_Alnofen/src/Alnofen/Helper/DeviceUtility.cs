@@ -90,7 +90,7 @@ namespace Alnofen.Helper
 
         public static void RateAppStore()
         {
-
+            DependencyService.Get<Services.IDeviceInfo>().RateInStore();
         }
 
         public static async void OpenTwitter(string TwitterUserID, string TwitterUserUrl)

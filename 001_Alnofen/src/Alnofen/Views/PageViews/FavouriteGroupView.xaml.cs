@@ -22,6 +22,7 @@ namespace Alnofen.Views.PageViews
             set
             {
                 _serialSession = Uri.UnescapeDataString(value ?? string.Empty);
+                _serialSession = _serialSession.Replace("myquestionmark", "?");
                 CurrentGroupName = _serialSession;
             }
         }

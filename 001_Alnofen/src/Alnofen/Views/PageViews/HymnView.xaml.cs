@@ -419,7 +419,7 @@ namespace Alnofen.Views.PageViews
         void NextSong()
         {
             var index = AllHymns.FindIndex(x => x.Identifier == CurrentIdentifier);
-            if (index != -1)
+            if (index != -1 && index + 1 < AllHymns.Count)
             {
                 SetSong(AllHymns[index + 1].Identifier, "");
                 MyAnalytics.TrackEvent("Forward_Next_Song_Button_Tapped");

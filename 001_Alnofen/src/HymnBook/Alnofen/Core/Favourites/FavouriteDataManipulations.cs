@@ -75,6 +75,7 @@ namespace Alnofen.Core.Favourite
         }
         public static List<FaveGroup> GetSystemGroups()
         {
+            Systemgroups.Clear();
             FaveGroup modimo_ntate = new FaveGroup()
             {
                 AssociatedHymns = ExtractSongs(new List<string>() { "1-19" }),

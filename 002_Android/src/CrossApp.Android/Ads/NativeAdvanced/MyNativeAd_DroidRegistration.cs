@@ -1,0 +1,4 @@
+using Alnofen.Controls;
+using Alnofen.Droid.Ads.NativeAdvanced;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(MyNativeAd), typeof(MyNativeAd_Droid))]

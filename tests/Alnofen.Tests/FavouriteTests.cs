@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alnofen.Core.Favourite;
+using Alnofen.Core.LocalData;
+using Alnofen.Droid.DeviceInfo;
+using Xunit;
+
+namespace Alnofen.Tests
+{
+    public class FavouriteTests
+    {
+        /// <summary>The screen printed after the <paramref name="n"/>th command (0 = first, -1 = last) that starts with <paramref name="command"/>.</summary>
+        static string After(string screen, string command, int n = 0)
+        {
+            var start = n < 0 ? screen.LastIndexOf("> " + command) : screen.IndexOf("> " + command);
+            for (var i = 0; i < n; i++)
+                start = screen.IndexOf("> " + command, start + 2);
+            var end = screen.IndexOf("\n> ", start + 2);
+            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+        }
+
+        static string Groups(HostRun phone) => File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json"));
+
+        /// <summary>Fresh device with the sample hymns loaded and the groups read, as State.Start does.</summary>
+        static void FreshDevice()
+        {
+            var folder = Directory.CreateTempSubdirectory("alnofen-favourite-").FullName;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "server-sample.json"), Path.Combine(folder, "server.json"));
+            Environment.SetEnvironmentVariable("ALNOFEN_DEVICE_DIR", Path.Combine(folder, "device"));
+            Environment.SetEnvironmentVariable("ALNOFEN_SERVER_FILE", Path.Combine(folder, "server.json"));
+            Xamarin.Forms.DependencyService.Register<CustomAnalyticsDroid>();
+            Assert.True(DataProxy.Start().Result);
+            FavouriteManager.Initialise();
+        }
+
+        [Fact]
+        public void AGroupWithAQuestionMarkGetsHymnsFromHymnViewOpensIsRenamedKeptOverARestartAndDeleted()
+        {
+            var phone = new HostRun();
+            var first = phone.Run("answer Keep Ads", "tab Favourites", "tap AddGroupButton", "type GroupNameEntry Sunday?",
+                "tap SaveBttn", "tab Search", "type Searchbar 1", "search Searchbar", "tap Ha re tsamaya", "tap favourite",
+                "select Thelist 1");
+            var second = phone.Run("answer Remind me later.", "tab Search", "type Searchbar 2", "search Searchbar",
+                "tap Lerato la Ntate le leholo", "tap favourite", "select Thelist 1", "tap BackBtnn", "tap BackBtnn",
+                "tap BackBtnn", "tab Alnofen", "tab Favourites", "select Thelist 1", "select Thelist 1", "back", "back",
+                "swipe Thelist 1 Rename", "answer Evening?");
+            var third = phone.Run("tab Favourites", "swipe Thelist 1 Delete", "answer yes");
+
+            Assert.Contains("device: toast: Group created successfully", After(first, "tap SaveBttn"));
+            Assert.Contains("Sunday?\n          0 Hymns", After(first, "tap SaveBttn"));
+            Assert.Contains("Sunday?\n          2 Hymns", After(second, "tab Favourites"));
+            var group = After(second, "select Thelist 1", 1);
+            Assert.Contains("page: (FavouriteGroupView)", group);
+            Assert.Contains("list Thelist (2 items)", group);
+            Assert.Contains("Re a Go Boka Morena", group);
+            Assert.Contains("page: Lerato la Ntate (HymnView)", After(second, "select Thelist 1", 2));
+            Assert.Contains("page: (FavouriteGroupView)", After(second, "back"));
+            Assert.Contains("Evening?\n          2 Hymns", After(second, "answer Evening?"));
+            Assert.Contains("Evening?\n          2 Hymns", After(third, "tab Favourites"));
+            Assert.Contains("dialog: Delete Evening??", After(third, "swipe Thelist 1 Delete"));
+            Assert.DoesNotContain("Evening?", After(third, "answer yes").Replace("toast: Evening? deleted", ""));
+            Assert.Contains("\"FaverouriteGroupInfo\": \"[\\\"Defaulf group\\\"]\"", Groups(phone));
+        }
+
+        [Fact]
+        public void BadNamesAndSystemGroupsAreRefusedAndASystemGroupOpensItsSubGroups()
+        {
+            var screen = new HostRun().Run("answer Keep Ads", "tab Favourites", "tap AddGroupButton",
+                "type GroupNameEntry ", "tap SaveBttn", "answer Ok", "type GroupNameEntry Defaulf group", "tap SaveBttn",
+                "answer Ok", "tap Cancelbutton", "swipe Thelist 0 Delete", "swipe Thelist 1 Rename", "swipe Thelist 1 Delete",
+                "select Thelist 1", "select TheCustomSystemlist 0", "back", "back", "tab Search", "tab Favourites");
+
+            Assert.Contains("dialog: Invalid group name", After(screen, "tap SaveBttn"));
+            Assert.Contains("dialog: group name already exist", After(screen, "tap SaveBttn", 1));
+            Assert.DoesNotContain("GroupNameEntry", After(screen, "tap Cancelbutton"));
+            Assert.Contains("toast: Cannot delete the default group", After(screen, "swipe Thelist 0 Delete"));
+            Assert.Contains("toast: Cannot rename a system group", After(screen, "swipe Thelist 1 Rename"));
+            Assert.Contains("toast: Cannot delete a system group", After(screen, "swipe Thelist 1 Delete"));
+            var system = After(screen, "select Thelist 1");
+            Assert.Contains("Modimo, Ntate", system);
+            Assert.Contains("list TheCustomSystemlist (3 items)", system);
+            Assert.Contains("Hlolo, Popo", system);
+            var sub = After(screen, "select TheCustomSystemlist 0");
+            Assert.Contains("Hlolo, Popo", sub);
+            Assert.Contains("list Thelist (6 items)", sub);
+            Assert.Contains("list TheCustomSystemlist (3 items)", After(screen, "back"));
+            Assert.Contains("page: (FavouriteView)", After(screen, "back", 1));
+            var again = After(screen, "tab Favourites", -1);
+            Assert.Contains("list Thelist (8 items)", again);
+            Assert.Single(again.Split('\n'), l => l.Trim() == "Modimo, Ntate");
+        }
+
+        [Fact]
+        public void GroupsAreSavedWithTheirHymnsRenamedDeletedAndReadBackFromSettings()
+        {
+            FreshDevice();
+            Assert.Equal("Defaulf group", FavouriteManager.GetCustomGroups().Single().GroupName);
+
+            FavouriteManager.CreateGroup("Sunday?");
+            FavouriteManager.AddHymnInGroup("Sunday?", "1");
+            FavouriteManager.AddHymnInGroup("Sunday?", "Tumelo");
+            FavouriteManager.RenameGroup("Sunday?", " Evening ");
+            FavouriteManager.CreateGroup("Spare");
+            FavouriteManager.RemoveGroup("Spare");
+            FavouriteManager.RemoveHymnInGroup("Evening", "1");
+            FavouriteManager.AddHymnInGroup("Evening", "2");
+            FavouriteManager.Initialise();
+
+            Assert.Equal(new[] { "Defaulf group", "Evening" }, FavouriteManager.GetCustomGroups().Select(g => g.GroupName));
+            var evening = FavouriteManager.GetGroupInfo("Evening");
+            Assert.Equal(new[] { "Tumelo", "2" }, evening.AssociatedHymns.Select(h => h.Identifier));
+            Assert.Equal("2 hymns", evening.Type);
+            Assert.True(FavouriteManager.IsFavourite("Tumelo"));
+            Assert.False(FavouriteManager.IsFavourite("1"));
+        }
+
+        [Fact]
+        public void SystemGroupsCannotBeRenamedOrRemovedAndAreNotDoubledByAReload()
+        {
+            FreshDevice();
+            FavouriteManager.Initialise();
+
+            Assert.Equal(3, FavouriteManager.GetGroupsWithName("Modimo, Ntate").Count);
+            Assert.Equal(3, FavouriteManager.GetAllGroups().Count(g => g.GroupName == "Modimo, Ntate"));
+            FavouriteManager.RenameGroup("Modimo, Ntate", "Mine");
+            FavouriteManager.RemoveGroup("Lefu");
+            Assert.All(FavouriteManager.GetGroupsWithName("Modimo, Ntate"), g => Assert.True(g.HasSubGroup));
+            Assert.Equal(4, FavouriteManager.GetGroupsWithName("Lefu").Count);
+            Assert.True(FavouriteManager.IsGroupNameTaken("Defaulf group"));
+            Assert.Equal(new[] { "Defaulf group" }, AppSettings.FaverouriteGroupInfo);
+        }
+    }
+}
