@@ -602,6 +602,8 @@ namespace Stubs.Phone
                     {
                         shell.CurrentItem = shellItem;
                         shellItem.CurrentItem = section;
+                        // A top tab of the same name (the Alnofen tab's own first page) is the one meant.
+                        section.CurrentItem = section.Items.FirstOrDefault(Named) ?? section.CurrentItem;
                         return;
                     }
                 }
