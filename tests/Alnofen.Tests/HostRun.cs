@@ -40,10 +40,10 @@ namespace Alnofen.Tests
                 process.StandardInput.WriteLine(command);
             process.StandardInput.WriteLine("quit");
             process.StandardInput.Close();
-            var output = process.StandardOutput.ReadToEnd();
+            var output = process.StandardOutput.ReadToEndAsync();
             if (!process.WaitForExit(120000))
-                process.Kill();
-            return output + error.Result;
+                process.Kill(true);
+            return output.Result + error.Result;
         }
     }
 }
