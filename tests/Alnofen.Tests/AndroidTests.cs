@@ -70,6 +70,7 @@ namespace Alnofen.Tests
             ads.Load(Common.InterstitialUnitID);
             Phone.RunPending();
             Assert.True(ads.IsLoaded());
+            Phone.TakeLog();
             var shown = ads.ShowAd();
             Assert.True(shown.IsCompleted);
             Assert.Equal(new[] { "full-screen ad shown" }, Phone.TakeLog());

@@ -149,7 +149,7 @@ namespace Alnofen.Tests
         {
             FreshDevice();
             Phone.BecomeMainThread();
-            var app = new App();
+            new App();
 
             Answering(AppShell.Goto("RemoveAds").ContinueWith(t => true), "Ok");
             var removeAds = Assert.IsType<RemoveAdsView>(Shell.Current.CurrentPage);
