@@ -71,6 +71,7 @@ namespace Plugin.LocalNotification
                         Data = request.ReturningData
                     });
                 }
+                Phone.SaveNotifications();
                 if (when == null)
                     Phone.Log("notification shown: " + request.Title);
                 else
@@ -83,6 +84,7 @@ namespace Plugin.LocalNotification
             {
                 lock (requests) requests.RemoveAll(r => notificationIdList.Contains(r.NotificationId));
                 lock (Phone.Notifications) Phone.Notifications.RemoveAll(n => notificationIdList.Contains(n.Id));
+                Phone.SaveNotifications();
                 return true;
             }
 
@@ -90,6 +92,7 @@ namespace Plugin.LocalNotification
             {
                 lock (requests) requests.Clear();
                 lock (Phone.Notifications) Phone.Notifications.Clear();
+                Phone.SaveNotifications();
                 Phone.Log("notifications cancelled");
                 return true;
             }
@@ -134,6 +137,7 @@ namespace Plugin.LocalNotificationLibrary
             public PhoneNotificationLibrary()
             {
                 Phone.NotificationTapped += Tapped;
+                waiting = Phone.LaunchNotification;
             }
 
             public event EventHandler<string> NotificationTapped;
@@ -166,7 +170,10 @@ namespace Plugin.LocalNotificationLibrary
 
             void Raise(Notification notification)
             {
-                Phone.Post(() => NotificationTapped?.Invoke(this, notification.Data));
+                if (Phone.IsMainThread)
+                    NotificationTapped?.Invoke(this, notification.Data);
+                else
+                    Phone.Post(() => NotificationTapped?.Invoke(this, notification.Data));
             }
         }
     }

@@ -82,6 +82,11 @@ namespace Alnofen.Tests
             Assert.Contains("device: notification scheduled: Hymn of the day: Sefela ", on);
             Assert.Contains(DateTime.Now.Date.AddDays(1).ToString("yyyy-MM-dd") + " 07:00", on);
             Assert.Contains("page: (Inspiration)", After(screen, "notify"));
+
+            // A tap on a notification that starts the app comes before the daily hymns are ready: it waits for them.
+            var launched = phone.Run("notify");
+            Assert.Contains("> notify (the app starts from the notification)", launched);
+            Assert.Contains("page: (Inspiration)", launched.Split("> quit")[0]);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace Alnofen.Tests
             Environment.SetEnvironmentVariable("ALNOFEN_DEVICE_DIR", Path.Combine(folder, "device"));
             Environment.SetEnvironmentVariable("ALNOFEN_SERVER_FILE", Path.Combine(folder, "server.json"));
             Xamarin.Forms.DependencyService.Register<CustomAnalyticsDroid>();
-            Assert.True(DataProxy.Start().Result);
+            Assert.True(System.Threading.Tasks.Task.Run(() => DataProxy.Start()).Result);
             FavouriteManager.Initialise();
         }
 
@@ -45,7 +45,7 @@ namespace Alnofen.Tests
                 "tap Lerato la Ntate le leholo", "tap favourite", "select Thelist 1", "tap BackBtnn", "tap BackBtnn",
                 "tap BackBtnn", "tab Alnofen", "tab Favourites", "select Thelist 1", "select Thelist 1", "back", "back",
                 "swipe Thelist 1 Rename", "answer Evening?");
-            var third = phone.Run("tab Favourites", "swipe Thelist 1 Delete", "answer yes");
+            var third = phone.Run("tab Favourites", "swipe Thelist 1 Delete", "tap AddGroupButton", "swipe Thelist 1 Delete", "answer yes");
 
             Assert.Contains("device: toast: Group created successfully", After(first, "tap SaveBttn"));
             Assert.Contains("Sunday?\n          0 Hymns", After(first, "tap SaveBttn"));
@@ -59,6 +59,8 @@ namespace Alnofen.Tests
             Assert.Contains("Evening?\n          2 Hymns", After(second, "answer Evening?"));
             Assert.Contains("Evening?\n          2 Hymns", After(third, "tab Favourites"));
             Assert.Contains("dialog: Delete Evening??", After(third, "swipe Thelist 1 Delete"));
+            // A touch beside the question cancels it: the group stays.
+            Assert.Contains("Evening?\n          2 Hymns", After(third, "tap AddGroupButton"));
             Assert.DoesNotContain("Evening?", After(third, "answer yes").Replace("toast: Evening? deleted", ""));
             Assert.Contains("\"FaverouriteGroupInfo\": \"[\\\"Defaulf group\\\"]\"", Groups(phone));
         }

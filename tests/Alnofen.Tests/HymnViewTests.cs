@@ -142,7 +142,7 @@ namespace Alnofen.Tests
             File.Copy(Path.Combine(AppContext.BaseDirectory, "server-sample.json"), Path.Combine(folder, "server.json"));
             Environment.SetEnvironmentVariable("ALNOFEN_DEVICE_DIR", Path.Combine(folder, "device"));
             Environment.SetEnvironmentVariable("ALNOFEN_SERVER_FILE", Path.Combine(folder, "server.json"));
-            Assert.True(DataProxy.Start().Result);
+            Assert.True(System.Threading.Tasks.Task.Run(() => DataProxy.Start()).Result);
 
             UserManager.AddLike("3");
             Assert.Equal(1L, UserManager.GetLoveCount("3").Value);

@@ -9,13 +9,15 @@ namespace Alnofen.Tests
         public void FirstStartDownloadsTheHymnsAndListsThemInBothOrders()
         {
             var phone = new HostRun();
-            var screen = phone.Run("answer Keep Ads", "tab Alphabetical");
+            var screen = phone.Run("tab Search", "tab Alnofen");
 
-            Assert.Contains("dialog: Use of Ads", screen);
-            var numeric = screen.IndexOf("Pula ya Mohau");
-            Assert.True(screen.IndexOf("Re a Go Boka Morena") < numeric && numeric < screen.IndexOf("Kgotso Hodimo"));
-            var alpha = screen.Substring(screen.IndexOf("> tab Alphabetical"));
+            var home = screen.Substring(0, screen.IndexOf("> tab Search"));
+            Assert.Contains("dialog: Use of Ads", home);
+            var numeric = home.IndexOf("Pula ya Mohau");
+            Assert.True(home.IndexOf("Re a Go Boka Morena") < numeric && numeric < home.IndexOf("Kgotso Hodimo"));
+            var alpha = home.Substring(home.IndexOf("beside: Alphabetical"));
             Assert.True(alpha.IndexOf("Aleluya, Tumelo") < alpha.IndexOf("Kgotso Hodimo"));
+            Assert.Contains("page: (SearchView)", screen.Substring(screen.IndexOf("> tab Search")));
             Assert.Contains("Tumelo", File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json")));
         }
 

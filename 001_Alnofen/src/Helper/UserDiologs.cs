@@ -34,7 +34,7 @@ namespace Alnofen.Helper
         public static async Task<string> ActionSheet(string title, string accept, string cancel,
             params string[] buttons)
         {
-            return await dialogs.ActionSheetAsync(title, accept, cancel, null, buttons);
+            return await dialogs.ActionSheetAsync(title, cancel, accept, null, buttons);
         }
 
         /// <summary>

@@ -116,6 +116,27 @@ namespace Stubs.Phone
         /// <summary>Notifications that the app scheduled or showed, newest last.</summary>
         public static readonly List<Notification> Notifications = new List<Notification>();
 
+        /// <summary>A notification tapped while the app was not running: it starts the app, which gets the tap once loaded.</summary>
+        public static Notification LaunchNotification { get; set; }
+
+        static string NotificationsFile => Path.Combine(DeviceFolder, "notifications.json");
+
+        /// <summary>The notifications stay on the phone between runs of the app.</summary>
+        public static void SaveNotifications()
+        {
+            lock (Notifications) File.WriteAllText(NotificationsFile, System.Text.Json.JsonSerializer.Serialize(Notifications));
+        }
+
+        public static void LoadNotifications()
+        {
+            lock (Notifications)
+            {
+                Notifications.Clear();
+                if (File.Exists(NotificationsFile))
+                    Notifications.AddRange(System.Text.Json.JsonSerializer.Deserialize<List<Notification>>(File.ReadAllText(NotificationsFile)));
+            }
+        }
+
         /// <summary>Raised when the user taps a notification (`notify`), with its returning data.</summary>
         public static event Action<Notification> NotificationTapped;
 

@@ -36,13 +36,27 @@ namespace Stubs.Phone
         public static void Run(TextReader input, TextWriter writer, Action start = null)
         {
             output = writer;
+            string first = null;
             if (start != null)
+            {
+                // The notifications left from an earlier run are still on the phone: a first `notify` taps one, and
+                // that starts the app.
+                Phone.LoadNotifications();
+                first = input.ReadLine();
+                if (first?.Trim() == "notify" && Phone.Notifications.Count > 0)
+                {
+                    output.WriteLine("> notify (the app starts from the notification)");
+                    Phone.LaunchNotification = Phone.Notifications[Phone.Notifications.Count - 1];
+                    first = null;
+                }
                 Guard(start);
+            }
             Settle();
             Print();
             string line;
-            while ((line = input.ReadLine()) != null)
+            while ((line = first ?? input.ReadLine()) != null)
             {
+                first = null;
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))
                     continue;
@@ -330,13 +344,17 @@ namespace Stubs.Phone
             var parts = line.Split(new[] { ' ' }, 2);
             var word = parts[0];
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
-            var items = Visible(VisiblePage(out _));
             var touches = new[] { "tap", "type", "search", "toggle", "select", "swipe", "scroll", "tab" };
-            if (Phone.CurrentDialog != null && touches.Contains(word))
+            if (Phone.CurrentDialog is Dialog open && touches.Contains(word))
             {
-                output.WriteLine("a dialog is open: answer it first");
-                return;
+                // A touch outside a dialog cancels it, as on Android; then the touch goes on.
+                output.WriteLine("dialog dismissed: " + open.Title);
+                Phone.Answer(open.Cancel ?? "");
+                Settle();
+                if (Phone.CurrentDialog != null)
+                    return;
             }
+            var items = Visible(VisiblePage(out _));
             switch (word)
             {
                 case "tap": Tap(items, rest); break;
