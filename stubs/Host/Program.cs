@@ -25,7 +25,10 @@ namespace Alnofen.Host
                 android.CallActivityOnResume(activity);
             };
             Screen.Back = () => activity.OnBackPressed();
-            Screen.Run(Console.In, Console.Out, () =>
+            // What the app writes to the console goes to the phone's log (standard error), not onto its screen.
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
+            Screen.Run(Console.In, screen, () =>
             {
                 activity = new Alnofen.Droid.MainActivity();
                 android.CallActivityOnCreate(activity, null);
