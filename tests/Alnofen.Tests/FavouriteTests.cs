@@ -11,15 +11,6 @@ namespace Alnofen.Tests
     public class FavouriteTests
     {
         /// <summary>The screen printed after the <paramref name="n"/>th command (0 = first, -1 = last) that starts with <paramref name="command"/>.</summary>
-        static string After(string screen, string command, int n = 0)
-        {
-            var start = n < 0 ? screen.LastIndexOf("> " + command) : screen.IndexOf("> " + command);
-            for (var i = 0; i < n; i++)
-                start = screen.IndexOf("> " + command, start + 2);
-            var end = screen.IndexOf("\n> ", start + 2);
-            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
-        }
-
         static string Groups(HostRun phone) => File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json"));
 
         /// <summary>Fresh device with the sample hymns loaded and the groups read, as State.Start does.</summary>
@@ -47,21 +38,21 @@ namespace Alnofen.Tests
                 "swipe Thelist 1 Rename", "answer Evening?");
             var third = phone.Run("tab Favourites", "swipe Thelist 1 Delete", "tap AddGroupButton", "swipe Thelist 1 Delete", "answer yes");
 
-            Assert.Contains("device: toast: Group created successfully", After(first, "tap SaveBttn"));
-            Assert.Contains("Sunday?\n          0 Hymns", After(first, "tap SaveBttn"));
-            Assert.Contains("Sunday?\n          2 Hymns", After(second, "tab Favourites"));
-            var group = After(second, "select Thelist 1", 1);
+            Assert.Contains("device: toast: Group created successfully", HostRun.After(first, "tap SaveBttn"));
+            Assert.Contains("Sunday?\n          0 Hymns", HostRun.After(first, "tap SaveBttn"));
+            Assert.Contains("Sunday?\n          2 Hymns", HostRun.After(second, "tab Favourites"));
+            var group = HostRun.After(second, "select Thelist 1", 1);
             Assert.Contains("page: (FavouriteGroupView)", group);
             Assert.Contains("list Thelist (2 items)", group);
             Assert.Contains("Re a Go Boka Morena", group);
-            Assert.Contains("page: Lerato la Ntate (HymnView)", After(second, "select Thelist 1", 2));
-            Assert.Contains("page: (FavouriteGroupView)", After(second, "back"));
-            Assert.Contains("Evening?\n          2 Hymns", After(second, "answer Evening?"));
-            Assert.Contains("Evening?\n          2 Hymns", After(third, "tab Favourites"));
-            Assert.Contains("dialog: Delete Evening??", After(third, "swipe Thelist 1 Delete"));
+            Assert.Contains("page: Lerato la Ntate (HymnView)", HostRun.After(second, "select Thelist 1", 2));
+            Assert.Contains("page: (FavouriteGroupView)", HostRun.After(second, "back"));
+            Assert.Contains("Evening?\n          2 Hymns", HostRun.After(second, "answer Evening?"));
+            Assert.Contains("Evening?\n          2 Hymns", HostRun.After(third, "tab Favourites"));
+            Assert.Contains("dialog: Delete Evening??", HostRun.After(third, "swipe Thelist 1 Delete"));
             // A touch beside the question cancels it: the group stays.
-            Assert.Contains("Evening?\n          2 Hymns", After(third, "tap AddGroupButton"));
-            Assert.DoesNotContain("Evening?", After(third, "answer yes").Replace("toast: Evening? deleted", ""));
+            Assert.Contains("Evening?\n          2 Hymns", HostRun.After(third, "tap AddGroupButton"));
+            Assert.DoesNotContain("Evening?", HostRun.After(third, "answer yes").Replace("toast: Evening? deleted", ""));
             Assert.Contains("\"FaverouriteGroupInfo\": \"[\\\"Defaulf group\\\"]\"", Groups(phone));
         }
 
@@ -73,22 +64,22 @@ namespace Alnofen.Tests
                 "answer Ok", "tap Cancelbutton", "swipe Thelist 0 Delete", "swipe Thelist 1 Rename", "swipe Thelist 1 Delete",
                 "select Thelist 1", "select TheCustomSystemlist 0", "back", "back", "tab Search", "tab Favourites");
 
-            Assert.Contains("dialog: Invalid group name", After(screen, "tap SaveBttn"));
-            Assert.Contains("dialog: group name already exist", After(screen, "tap SaveBttn", 1));
-            Assert.DoesNotContain("GroupNameEntry", After(screen, "tap Cancelbutton"));
-            Assert.Contains("toast: Cannot delete the default group", After(screen, "swipe Thelist 0 Delete"));
-            Assert.Contains("toast: Cannot rename a system group", After(screen, "swipe Thelist 1 Rename"));
-            Assert.Contains("toast: Cannot delete a system group", After(screen, "swipe Thelist 1 Delete"));
-            var system = After(screen, "select Thelist 1");
+            Assert.Contains("dialog: Invalid group name", HostRun.After(screen, "tap SaveBttn"));
+            Assert.Contains("dialog: group name already exist", HostRun.After(screen, "tap SaveBttn", 1));
+            Assert.DoesNotContain("GroupNameEntry", HostRun.After(screen, "tap Cancelbutton"));
+            Assert.Contains("toast: Cannot delete the default group", HostRun.After(screen, "swipe Thelist 0 Delete"));
+            Assert.Contains("toast: Cannot rename a system group", HostRun.After(screen, "swipe Thelist 1 Rename"));
+            Assert.Contains("toast: Cannot delete a system group", HostRun.After(screen, "swipe Thelist 1 Delete"));
+            var system = HostRun.After(screen, "select Thelist 1");
             Assert.Contains("Modimo, Ntate", system);
             Assert.Contains("list TheCustomSystemlist (3 items)", system);
             Assert.Contains("Hlolo, Popo", system);
-            var sub = After(screen, "select TheCustomSystemlist 0");
+            var sub = HostRun.After(screen, "select TheCustomSystemlist 0");
             Assert.Contains("Hlolo, Popo", sub);
             Assert.Contains("list Thelist (6 items)", sub);
-            Assert.Contains("list TheCustomSystemlist (3 items)", After(screen, "back"));
-            Assert.Contains("page: (FavouriteView)", After(screen, "back", 1));
-            var again = After(screen, "tab Favourites", -1);
+            Assert.Contains("list TheCustomSystemlist (3 items)", HostRun.After(screen, "back"));
+            Assert.Contains("page: (FavouriteView)", HostRun.After(screen, "back", 1));
+            var again = HostRun.After(screen, "tab Favourites", -1);
             Assert.Contains("list Thelist (8 items)", again);
             Assert.Single(again.Split('\n'), l => l.Trim() == "Modimo, Ntate");
         }

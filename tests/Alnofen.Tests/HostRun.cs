@@ -22,6 +22,16 @@ namespace Alnofen.Tests
                 File.WriteAllText(ServerFile, server);
         }
 
+        /// <summary>The screen printed after a command: its n-th time (0 first, -1 last), up to the next command.</summary>
+        public static string After(string screen, string command, int n = 0)
+        {
+            var start = n < 0 ? screen.LastIndexOf("> " + command) : screen.IndexOf("> " + command);
+            for (var i = 0; i < n; i++)
+                start = screen.IndexOf("> " + command, start + 2);
+            var end = screen.IndexOf("\n> ", start + 2);
+            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+        }
+
         /// <summary>Runs the app once with these commands (one a line); `quit` is added at the end.</summary>
         public string Run(params string[] commands)
         {

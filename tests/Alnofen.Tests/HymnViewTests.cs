@@ -12,15 +12,6 @@ namespace Alnofen.Tests
     public class HymnViewTests
     {
         /// <summary>The screen printed after the <paramref name="n"/>th command (0 = first, -1 = last) that starts with <paramref name="command"/>.</summary>
-        static string After(string screen, string command, int n = 0)
-        {
-            var start = n < 0 ? screen.LastIndexOf("> " + command) : screen.IndexOf("> " + command);
-            for (var i = 0; i < n; i++)
-                start = screen.IndexOf("> " + command, start + 2);
-            var end = screen.IndexOf("\n> ", start + 2);
-            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
-        }
-
         static List<string> Groups(HostRun phone)
         {
             return JsonConvert.DeserializeObject<List<string>>((string)Preferences(phone)["FaverouriteGroupInfo"]);
@@ -38,15 +29,15 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "select Thelist 1", "tap BackBtnn", "tab Alphabetical", "tap T",
                 "select Thelist 5", "back");
 
-            var hymn = After(screen, "select Thelist 1");
+            var hymn = HostRun.After(screen, "select Thelist 1");
             Assert.Contains("page: Lerato la Ntate (HymnView)", hymn);
             Assert.Contains("SAMPLE AUTHOR B", hymn);
             Assert.Contains("list SongView (3 items)", hymn);
             Assert.Contains("Bokang, lona bohle,", hymn);
-            Assert.Contains("page: Numerical (ContentPage)", After(screen, "tap BackBtnn"));
-            Assert.Contains("list Thelist (6 items, scrolled to #5)", After(screen, "tap T"));
-            Assert.Contains("page: Tsela e Kgolo (HymnView)", After(screen, "select Thelist 5"));
-            Assert.Contains("page: Alphabetical (ContentPage)", After(screen, "back"));
+            Assert.Contains("page: Numerical (ContentPage)", HostRun.After(screen, "tap BackBtnn"));
+            Assert.Contains("list Thelist (6 items, scrolled to #5)", HostRun.After(screen, "tap T"));
+            Assert.Contains("page: Tsela e Kgolo (HymnView)", HostRun.After(screen, "select Thelist 5"));
+            Assert.Contains("page: Alphabetical (ContentPage)", HostRun.After(screen, "back"));
             var views = JsonConvert.DeserializeObject<Dictionary<string, long>>((string)Preferences(phone)["LocalViews"]);
             Assert.Equal(1, views["2"]);
             Assert.Equal(1, views["25"]);
@@ -59,10 +50,10 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "select Thelist 2", "tap RightButton", "tap LeftButtn", "back",
                 "select Thelist 0", "tap LeftButtn", "back", "select Thelist 5", "tap RightButton");
 
-            Assert.Contains("page: Kgotso Hodimo (HymnView)", After(screen, "tap RightButton"));
-            Assert.Contains("page: Pula ya Mohau (HymnView)", After(screen, "tap LeftButtn"));
-            Assert.Contains("page: Re a Go Boka Morena (HymnView)", After(screen, "tap LeftButtn", -1));
-            Assert.Contains("page: Aleluya, Tumelo (HymnView)", After(screen, "tap RightButton", -1));
+            Assert.Contains("page: Kgotso Hodimo (HymnView)", HostRun.After(screen, "tap RightButton"));
+            Assert.Contains("page: Pula ya Mohau (HymnView)", HostRun.After(screen, "tap LeftButtn"));
+            Assert.Contains("page: Re a Go Boka Morena (HymnView)", HostRun.After(screen, "tap LeftButtn", -1));
+            Assert.Contains("page: Aleluya, Tumelo (HymnView)", HostRun.After(screen, "tap RightButton", -1));
             Assert.DoesNotContain("app error", screen);
         }
 
@@ -72,14 +63,14 @@ namespace Alnofen.Tests
             var phone = new HostRun();
             var screen = phone.Run("answer Keep Ads", "select Thelist 2", "tap LoveButton", "tap LoveButton", "tap LoveButton");
 
-            Assert.Contains("[LoveButton (twotone_favorite_border_black_18)]\n          Love", After(screen, "select Thelist 2"));
-            Assert.Contains("[LoveButton (red_love)]\n          1", After(screen, "tap LoveButton"));
-            Assert.Contains("[LoveButton (twotone_favorite_border_black_18)]\n          Love", After(screen, "tap LoveButton", 1));
-            Assert.Contains("[LoveButton (red_love)]\n          1", After(screen, "tap LoveButton", -1));
+            Assert.Contains("[LoveButton (twotone_favorite_border_black_18)]\n          Love", HostRun.After(screen, "select Thelist 2"));
+            Assert.Contains("[LoveButton (red_love)]\n          1", HostRun.After(screen, "tap LoveButton"));
+            Assert.Contains("[LoveButton (twotone_favorite_border_black_18)]\n          Love", HostRun.After(screen, "tap LoveButton", 1));
+            Assert.Contains("[LoveButton (red_love)]\n          1", HostRun.After(screen, "tap LoveButton", -1));
             Assert.Equal(1, JsonConvert.DeserializeObject<Dictionary<string, long>>((string)Preferences(phone)["LocalLikes"])["3"]);
 
             var again = phone.Run("answer Remind me later.", "select Thelist 2");
-            Assert.Contains("[LoveButton (red_love)]\n          1", After(again, "select Thelist 2"));
+            Assert.Contains("[LoveButton (red_love)]\n          1", HostRun.After(again, "select Thelist 2"));
         }
 
         [Fact]
@@ -91,22 +82,22 @@ namespace Alnofen.Tests
                 "tap favourite", "tap AddGroupButton", "tap Save", "answer Ok", "type GroupNameEntry Morning", "tap Save",
                 "tap Art4");
 
-            var copied = After(screen, "tap Copy Text");
+            var copied = HostRun.After(screen, "tap Copy Text");
             Assert.Contains("device: copied: 2\n\nLerato la Ntate le leholo,\nle fihla dithabeng;\nle tlatsa dipelo tsa rona\nka kgotso e ntle.\nBokang, lona bohle,", copied);
             Assert.Contains("#Sefela2\n#SelraDex", copied);
             Assert.Contains("device: toast: Copying Successful", copied);
-            Assert.Contains("Deselect All", After(screen, "tap Select All"));
-            Assert.DoesNotContain("sheet:", After(screen, "tap Deselect All"));
-            var shared = After(screen, "tap Share");
+            Assert.Contains("Deselect All", HostRun.After(screen, "tap Select All"));
+            Assert.DoesNotContain("sheet:", HostRun.After(screen, "tap Deselect All"));
+            var shared = HostRun.After(screen, "tap Share");
             Assert.Contains("device: shared: 2\n\nRe tla phela ka tshepo,", shared);
             Assert.DoesNotContain("Bokang", shared.Substring(shared.IndexOf("device: shared")));
-            Assert.Contains("Defaulf group", After(screen, "tap favourite"));
-            Assert.Contains("dialog: Invalid Name", After(screen, "tap Save"));
-            var saved = After(screen, "tap Save", -1);
+            Assert.Contains("Defaulf group", HostRun.After(screen, "tap favourite"));
+            Assert.Contains("dialog: Invalid Name", HostRun.After(screen, "tap Save"));
+            var saved = HostRun.After(screen, "tap Save", -1);
             Assert.Contains("[baseline_star_black_18]", saved);
             Assert.Contains("unfavourite", saved);
             Assert.Contains("Morning\n2", Groups(phone));
-            Assert.Contains("page: (ImageEditor)", After(screen, "tap Art4"));
+            Assert.Contains("page: (ImageEditor)", HostRun.After(screen, "tap Art4"));
         }
 
         [Fact]
@@ -116,8 +107,8 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "select Thelist 0", "tap Ha re tsamaya", "tap favourite",
                 "select Thelist 0", "tap unfavourite");
 
-            Assert.Contains("unfavourite", After(screen, "select Thelist 0", -1));
-            Assert.DoesNotContain("sheet:", After(screen, "tap unfavourite"));
+            Assert.Contains("unfavourite", HostRun.After(screen, "select Thelist 0", -1));
+            Assert.DoesNotContain("sheet:", HostRun.After(screen, "tap unfavourite"));
             Assert.Contains("Defaulf group", Groups(phone));
             Assert.All(Groups(phone), g => Assert.DoesNotContain("\n", g));
         }
@@ -129,10 +120,10 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "select Thelist 0", "tap BackBtnn", "select Thelist 1", "back",
                 "select Thelist 2", "tap BackBtnn");
 
-            Assert.Contains("device: full-screen ad shown", After(screen, "tap BackBtnn"));
-            Assert.DoesNotContain("full-screen ad", After(screen, "back"));
-            Assert.Contains("device: full-screen ad shown", After(screen, "tap BackBtnn", -1));
-            Assert.Contains("page: Numerical (ContentPage)", After(screen, "tap BackBtnn", -1));
+            Assert.Contains("device: full-screen ad shown", HostRun.After(screen, "tap BackBtnn"));
+            Assert.DoesNotContain("full-screen ad", HostRun.After(screen, "back"));
+            Assert.Contains("device: full-screen ad shown", HostRun.After(screen, "tap BackBtnn", -1));
+            Assert.Contains("page: Numerical (ContentPage)", HostRun.After(screen, "tap BackBtnn", -1));
         }
 
         [Fact]

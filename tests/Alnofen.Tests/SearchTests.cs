@@ -14,23 +14,16 @@ namespace Alnofen.Tests
     public class SearchTests
     {
         /// <summary>The screen printed after the first (or last) command that starts with <paramref name="command"/>.</summary>
-        static string After(string screen, string command, bool last = false)
-        {
-            var start = last ? screen.LastIndexOf("> " + command) : screen.IndexOf("> " + command);
-            var end = screen.IndexOf("\n> ", start + 2);
-            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
-        }
-
         [Fact]
         public void TitleSearchMarksTheTypedWordAndOpensTheHymn()
         {
             var phone = new HostRun();
             var screen = phone.Run("answer Keep Ads", "tab Search", "type Searchbar Boka", "select SearchListView 0");
 
-            var results = After(screen, "type Searchbar Boka");
+            var results = HostRun.After(screen, "type Searchbar Boka");
             Assert.Contains("SearchListView (1 items)", results);
             Assert.Contains("re a go *boka* morena", results);
-            Assert.Contains("page: Re a Go Boka Morena (HymnView)", After(screen, "select SearchListView 0"));
+            Assert.Contains("page: Re a Go Boka Morena (HymnView)", HostRun.After(screen, "select SearchListView 0"));
             var prefs = JObject.Parse(File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json")));
             Assert.Equal(1, JsonConvert.DeserializeObject<Dictionary<string, long>>((string)prefs["LocalSearches"])["1"]);
         }
@@ -42,11 +35,11 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab Search", "type Searchbar thabo", "tap Any Text",
                 "tap Title Only", "tap Any Text", "select SearchListView 0");
 
-            Assert.Contains("SearchListView (0 items)", After(screen, "type Searchbar thabo"));
-            Assert.Contains("re tla bina ka *thabo* ho fihlela mantsiboya", After(screen, "tap Any Text"));
-            Assert.Contains("re tla bina ka *thabo*", After(screen, "tap Any Text", true));
-            Assert.Contains("SearchListView (0 items)", After(screen, "tap Title Only"));
-            Assert.Contains("page: Re a Go Boka Morena (HymnView)", After(screen, "select SearchListView 0"));
+            Assert.Contains("SearchListView (0 items)", HostRun.After(screen, "type Searchbar thabo"));
+            Assert.Contains("re tla bina ka *thabo* ho fihlela mantsiboya", HostRun.After(screen, "tap Any Text"));
+            Assert.Contains("re tla bina ka *thabo*", HostRun.After(screen, "tap Any Text", -1));
+            Assert.Contains("SearchListView (0 items)", HostRun.After(screen, "tap Title Only"));
+            Assert.Contains("page: Re a Go Boka Morena (HymnView)", HostRun.After(screen, "select SearchListView 0"));
         }
 
         [Fact]
@@ -56,8 +49,8 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab Search", "type Searchbar 10", "search Searchbar", "back",
                 "type Searchbar tumelo", "search Searchbar");
 
-            Assert.Contains("page: Kgotso Hodimo (HymnView)", After(screen, "search Searchbar"));
-            var text = After(screen, "search Searchbar", true);
+            Assert.Contains("page: Kgotso Hodimo (HymnView)", HostRun.After(screen, "search Searchbar"));
+            var text = HostRun.After(screen, "search Searchbar", -1);
             Assert.Contains("page: (SearchView)", text);
             Assert.Contains("aleluya *tumelo*", text);
         }
@@ -68,13 +61,13 @@ namespace Alnofen.Tests
             var phone = new HostRun();
             var screen = phone.Run("answer Keep Ads", "tab Search", "type Searchbar zzzz", "type Searchbar", "select MostSeachedView 0");
 
-            var none = After(screen, "type Searchbar zzzz");
+            var none = HostRun.After(screen, "type Searchbar zzzz");
             Assert.Contains("SearchListView (0 items)", none);
             Assert.DoesNotContain("MostSeachedView", none);
-            var cleared = After(screen, "type Searchbar\n");
+            var cleared = HostRun.After(screen, "type Searchbar\n");
             Assert.Contains("MostSeachedView (6 items)", cleared);
             Assert.True(cleared.IndexOf("Pula ya Mohau") < cleared.IndexOf("Re a Go Boka Morena"));
-            Assert.Contains("page: Pula ya Mohau (HymnView)", After(screen, "select MostSeachedView 0"));
+            Assert.Contains("page: Pula ya Mohau (HymnView)", HostRun.After(screen, "select MostSeachedView 0"));
             Assert.DoesNotContain("app error", screen);
         }
 
