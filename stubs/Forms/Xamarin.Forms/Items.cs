@@ -36,6 +36,13 @@ namespace Xamarin.Forms
     internal static class Templates
     {
         public static List<object> Items(IEnumerable source) => source?.Cast<object>().ToList() ?? new List<object>();
+
+        /// <summary>Moves the list's handler from the old items source's changes to the new one's.</summary>
+        public static void Follow(IEnumerable oldSource, IEnumerable newSource, NotifyCollectionChangedEventHandler changed)
+        {
+            if (oldSource is INotifyCollectionChanged oldNcc) oldNcc.CollectionChanged -= changed;
+            if (newSource is INotifyCollectionChanged newNcc) newNcc.CollectionChanged += changed;
+        }
     }
 
     public abstract class Cell : Element
@@ -128,8 +135,7 @@ namespace Xamarin.Forms
 
         void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
         {
-            if (oldSource is INotifyCollectionChanged oldNcc) oldNcc.CollectionChanged -= OnCollectionChanged;
-            if (newSource is INotifyCollectionChanged newNcc) newNcc.CollectionChanged += OnCollectionChanged;
+            Templates.Follow(oldSource, newSource, OnCollectionChanged);
             Rebuild();
         }
 
@@ -189,8 +195,7 @@ namespace Xamarin.Forms
 
         void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
         {
-            if (oldSource is INotifyCollectionChanged oldNcc) oldNcc.CollectionChanged -= OnCollectionChanged;
-            if (newSource is INotifyCollectionChanged newNcc) newNcc.CollectionChanged += OnCollectionChanged;
+            Templates.Follow(oldSource, newSource, OnCollectionChanged);
             Rebuild();
         }
 
