@@ -11,7 +11,6 @@ namespace Alnofen.Tests
 {
     public class HymnViewTests
     {
-        /// <summary>The screen printed after the <paramref name="n"/>th command (0 = first, -1 = last) that starts with <paramref name="command"/>.</summary>
         static List<string> Groups(HostRun phone)
         {
             return JsonConvert.DeserializeObject<List<string>>((string)Preferences(phone)["FaverouriteGroupInfo"]);
@@ -80,7 +79,8 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "select Thelist 1", "tap Bokang", "tap Lerato la Ntate le leholo",
                 "tap Copy Text", "tap Select All", "tap Deselect All", "tap Re tla phela", "tap Share",
                 "tap favourite", "tap AddGroupButton", "tap Save", "answer Ok", "type GroupNameEntry Morning", "tap Save",
-                "tap Art4");
+                "back", "back", "tap RightButton", "tap Dinonyana", "tap favourite", "select Thelist 1",
+                "back", "back", "tap RightButton", "tap Ha bosiu", "tap favourite", "select Thelist 1", "tap Art4");
 
             var copied = HostRun.After(screen, "tap Copy Text");
             Assert.Contains("device: copied: 2\n\nLerato la Ntate le leholo,\nle fihla dithabeng;\nle tlatsa dipelo tsa rona\nka kgotso e ntle.\nBokang, lona bohle,", copied);
@@ -96,7 +96,9 @@ namespace Alnofen.Tests
             var saved = HostRun.After(screen, "tap Save", -1);
             Assert.Contains("[baseline_star_black_18]", saved);
             Assert.Contains("unfavourite", saved);
-            Assert.Contains("Morning\n2", Groups(phone));
+            // Picking the same group again, for the next hymns, saves each of them and closes the panel.
+            Assert.DoesNotContain("SAVE TO GROUP", HostRun.After(screen, "select Thelist 1", -1));
+            Assert.Contains("Morning\n2 3 10", Groups(phone));
             Assert.Contains("page: (ImageEditor)", HostRun.After(screen, "tap Art4"));
         }
 

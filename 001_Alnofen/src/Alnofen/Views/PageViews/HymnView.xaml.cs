@@ -553,6 +553,8 @@ namespace Alnofen.Views.PageViews
         [SuppressMessage("Major Bug", "S2589:Boolean expressions should not be gratuitous", Justification = "<Pending>")]
         private void Thelist_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null) return;
+            Thelist.SelectedItem = null;
             FavouriteManager.AddHymnInGroup((e.SelectedItem as FaveGroup).GroupName, songNum.Text);
             FavouritingHymn();
             HideSaveFrame();
