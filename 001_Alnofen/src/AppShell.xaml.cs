@@ -2,6 +2,7 @@ using Alnofen.Controls;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Alnofen.Helper;

@@ -5,6 +5,7 @@ using Alnofen.Core.ServerDatabase;
 using System.Linq;
 using System.Threading.Tasks;
 using Alnofen.Models;
+using Plugin.LocalNotification;
 
 namespace Alnofen.Core.HymnManagement
 {

@@ -9,6 +9,7 @@ using Xamarin.Essentials;
 using Acr.UserDialogs;
 using Alnofen.Helper;
 using Alnofen.Models;
+using Plugin.LocalNotification;
 
 namespace Alnofen.Core.ServerDatabase
 {
