@@ -1,6 +1,6 @@
 // Stand-in for Plugin.InAppBilling (the members the app calls). Billing answers unpaid: the store can't be reached, so
 // there are no purchases, a purchase attempt fails and no product prices come back. Only a test's own call puts a
-// purchase in TestPurchases / TestSubscriptions.
+// purchase in TestPurchases; there are no subscriptions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -99,11 +99,8 @@ namespace Plugin.InAppBilling
         /// <summary>Test-only: the in-app purchases the store reports. Empty unless a test's own call adds one.</summary>
         public static readonly List<InAppBillingPurchase> TestPurchases = new List<InAppBillingPurchase>();
 
-        /// <summary>Test-only: the subscriptions the store reports. Empty unless a test's own call adds one.</summary>
-        public static readonly List<InAppBillingPurchase> TestSubscriptions = new List<InAppBillingPurchase>();
-
         internal static List<InAppBillingPurchase> Owned(ItemType itemType) =>
-            itemType == ItemType.Subscription ? TestSubscriptions : TestPurchases;
+            itemType == ItemType.Subscription ? new List<InAppBillingPurchase>() : TestPurchases;
     }
 
     sealed class UnpaidBilling : IInAppBilling
@@ -152,16 +149,8 @@ namespace Plugin.InAppBilling
 
         static InAppBillingPurchase Find(string purchaseToken, string productId)
         {
-            foreach (var owned in new[] { CrossInAppBilling.TestPurchases, CrossInAppBilling.TestSubscriptions })
-            {
-                lock (owned)
-                {
-                    var purchase = owned.FirstOrDefault(p => p.PurchaseToken == purchaseToken && (productId == null || p.ProductId == productId));
-                    if (purchase != null)
-                        return purchase;
-                }
-            }
-            return null;
+            lock (CrossInAppBilling.TestPurchases)
+                return CrossInAppBilling.TestPurchases.FirstOrDefault(p => p.PurchaseToken == purchaseToken && (productId == null || p.ProductId == productId));
         }
     }
 }

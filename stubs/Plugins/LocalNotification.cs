@@ -2,7 +2,6 @@
 // Plugin.LocalNotificationLibrary (which tells the app that the user tapped a notification). Notifications go to
 // the phone's list (Phone.Notifications, shown on the text screen); `notify` on the screen taps the newest one.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Stubs.Phone;
@@ -11,9 +10,7 @@ namespace Plugin.LocalNotification
 {
     public enum NotificationRepeat
     {
-        No,
-        Daily,
-        Weekly
+        No
     }
 
     public class NotificationRequestSchedule
@@ -43,8 +40,6 @@ namespace Plugin.LocalNotification
         bool Cancel(params int[] notificationIdList);
 
         bool CancelAll();
-
-        Task<IList<NotificationRequest>> GetPendingNotificationList();
     }
 
     public static class NotificationCenter
@@ -53,13 +48,10 @@ namespace Plugin.LocalNotification
 
         sealed class PhoneNotificationService : INotificationService
         {
-            readonly List<NotificationRequest> requests = new List<NotificationRequest>();
-
             public Task<bool> Show(NotificationRequest request)
             {
                 Cancel(request.NotificationId);
                 var when = request.Schedule?.NotifyTime;
-                lock (requests) requests.Add(request);
                 lock (Phone.Notifications)
                 {
                     Phone.Notifications.Add(new Notification
@@ -75,14 +67,12 @@ namespace Plugin.LocalNotification
                 if (when == null)
                     Phone.Log("notification shown: " + request.Title);
                 else
-                    Phone.Log("notification scheduled: " + request.Title + " at " + when.Value.ToString("yyyy-MM-dd HH:mm")
-                        + (request.Schedule.RepeatType == NotificationRepeat.No ? "" : ", " + request.Schedule.RepeatType.ToString().ToLowerInvariant()));
+                    Phone.Log("notification scheduled: " + request.Title + " at " + when.Value.ToString("yyyy-MM-dd HH:mm"));
                 return Task.FromResult(true);
             }
 
             public bool Cancel(params int[] notificationIdList)
             {
-                lock (requests) requests.RemoveAll(r => notificationIdList.Contains(r.NotificationId));
                 lock (Phone.Notifications) Phone.Notifications.RemoveAll(n => notificationIdList.Contains(n.Id));
                 Phone.SaveNotifications();
                 return true;
@@ -90,24 +80,10 @@ namespace Plugin.LocalNotification
 
             public bool CancelAll()
             {
-                lock (requests) requests.Clear();
                 lock (Phone.Notifications) Phone.Notifications.Clear();
                 Phone.SaveNotifications();
                 Phone.Log("notifications cancelled");
                 return true;
-            }
-
-            /// <summary>The notifications scheduled for later (a daily one stays pending).</summary>
-            public Task<IList<NotificationRequest>> GetPendingNotificationList()
-            {
-                lock (requests)
-                {
-                    IList<NotificationRequest> pending = requests
-                        .Where(r => r.Schedule?.NotifyTime != null
-                            && (r.Schedule.NotifyTime > DateTime.Now || r.Schedule.RepeatType != NotificationRepeat.No))
-                        .ToList();
-                    return Task.FromResult(pending);
-                }
             }
         }
     }

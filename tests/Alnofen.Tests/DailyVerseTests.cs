@@ -17,10 +17,8 @@ namespace Alnofen.Tests
             return JsonConvert.DeserializeObject<List<string>>((string)preferences["DailyHymns"]);
         }
 
-        static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
         static string SharedText(string screen) =>
-            After(screen, "tap Share as Text").Split("device: shared: ")[1].Split("(Sharing daily hymn)")[0];
+            HostRun.After(screen, "tap Share as Text").Split("device: shared: ")[1].Split("(Sharing daily hymn)")[0];
 
         /// <summary>Pixels of the picture that differ from its corner (the blank background): the drawn text.</summary>
         static int DrawnPixels(string file)
@@ -50,18 +48,18 @@ namespace Alnofen.Tests
             Assert.StartsWith(today[0] + "  \n\n  ", verse);
             Assert.Contains("#HymnOfTheDay\n#Sefela" + today[0] + "\n#SelraDex", verse);
 
-            var scrolled = After(screen, "scroll TheCarousel 2");
+            var scrolled = HostRun.After(screen, "scroll TheCarousel 2");
             Assert.Contains("carousel TheCarousel (3 of 4)", scrolled);
             Assert.Contains("[Button3 #FF800080]", scrolled.Split("> tap")[0]);
             var picture = scrolled.Split("<image ")[1].Split('>')[0];
             Assert.True(DrawnPixels(picture) > 1000);
-            Assert.Contains("device: shared file: " + picture, After(screen, "tap Share"));
+            Assert.Contains("device: shared file: " + picture, HostRun.After(screen, "tap Share\n"));
 
-            Assert.Contains("device: permission asked: Storage", After(screen, "answer Ok"));
+            Assert.Contains("device: permission asked: Storage", HostRun.After(screen, "answer Ok"));
             var saved = Directory.GetFiles(Path.Combine(phone.DeviceFolder, "Pictures")).Single();
             Assert.True(DrawnPixels(saved) > 1000);
 
-            var visit = After(screen, "tap Visit");
+            var visit = HostRun.After(screen, "tap Visit");
             Assert.Contains("(HymnView)", visit);
             Assert.Contains(verse.Split("  \n\n  ")[1].Split('\n')[0], visit);
 
@@ -76,12 +74,11 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab More", "tap Settings", "toggle NotificationSwitch",
                 "toggle NotificationSwitch", "back", "tab Alnofen", "notify");
 
-            var off = After(screen, "toggle NotificationSwitch");
-            Assert.Contains("device: notifications cancelled", off.Split("> toggle")[1]);
-            var on = off.Split("> toggle")[2];
+            Assert.Contains("device: notifications cancelled", HostRun.After(screen, "toggle NotificationSwitch"));
+            var on = HostRun.After(screen, "toggle NotificationSwitch", 1);
             Assert.Contains("device: notification scheduled: Hymn of the day: Sefela ", on);
             Assert.Contains(DateTime.Now.Date.AddDays(1).ToString("yyyy-MM-dd") + " 07:00", on);
-            Assert.Contains("page: (Inspiration)", After(screen, "notify"));
+            Assert.Contains("page: (Inspiration)", HostRun.After(screen, "notify"));
 
             // A tap on a notification that starts the app comes before the daily hymns are ready: it waits for them.
             var launched = phone.Run("notify");
@@ -97,14 +94,14 @@ namespace Alnofen.Tests
                 "tap DownloadButton", "answer Ok", "tap Button2", "tap DownloadButton",
                 "tap EditButton", "type TitleCustomEntry My title", "tap UpdateButton", "answer Buy Coffee");
 
-            Assert.Contains("page: (ImageEditor)", After(screen, "tap Art2"));
+            Assert.Contains("page: (ImageEditor)", HostRun.After(screen, "tap Art2"));
             var pictures = Directory.GetFiles(Path.Combine(phone.DeviceFolder, "Pictures")).OrderBy(x => x).ToArray();
             Assert.Equal(2, pictures.Length);
             Assert.True(DrawnPixels(pictures[0]) > 1000);
             Assert.NotEqual(DrawnPixels(pictures[0]), DrawnPixels(pictures[1]));
 
-            Assert.Contains("dialog: Cannot Use this feature", After(screen, "tap UpdateButton"));
-            Assert.Contains("page: (TipDevelopers)", After(screen, "answer Buy Coffee"));
+            Assert.Contains("dialog: Cannot Use this feature", HostRun.After(screen, "tap UpdateButton"));
+            Assert.Contains("page: (TipDevelopers)", HostRun.After(screen, "answer Buy Coffee"));
         }
 
         [Fact]

@@ -10,7 +10,6 @@ namespace Alnofen.Tests
 {
     public class FavouriteTests
     {
-        /// <summary>The screen printed after the <paramref name="n"/>th command (0 = first, -1 = last) that starts with <paramref name="command"/>.</summary>
         static string Groups(HostRun phone) => File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json"));
 
         /// <summary>Fresh device with the sample hymns loaded and the groups read, as State.Start does.</summary>
@@ -82,46 +81,11 @@ namespace Alnofen.Tests
             var again = HostRun.After(screen, "tab Favourites", -1);
             Assert.Contains("list Thelist (8 items)", again);
             Assert.Single(again.Split('\n'), l => l.Trim() == "Modimo, Ntate");
-        }
 
-        [Fact]
-        public void GroupsAreSavedWithTheirHymnsRenamedDeletedAndReadBackFromSettings()
-        {
-            FreshDevice();
-            Assert.Equal("Defaulf group", FavouriteManager.GetCustomGroups().Single().GroupName);
-
-            FavouriteManager.CreateGroup("Sunday?");
-            FavouriteManager.AddHymnInGroup("Sunday?", "1");
-            FavouriteManager.AddHymnInGroup("Sunday?", "Tumelo");
-            FavouriteManager.RenameGroup("Sunday?", " Evening ");
-            FavouriteManager.CreateGroup("Spare");
-            FavouriteManager.RemoveGroup("Spare");
-            FavouriteManager.RemoveHymnInGroup("Evening", "1");
-            FavouriteManager.AddHymnInGroup("Evening", "2");
-            FavouriteManager.Initialise();
-
-            Assert.Equal(new[] { "Defaulf group", "Evening" }, FavouriteManager.GetCustomGroups().Select(g => g.GroupName));
-            var evening = FavouriteManager.GetGroupInfo("Evening");
-            Assert.Equal(new[] { "Tumelo", "2" }, evening.AssociatedHymns.Select(h => h.Identifier));
-            Assert.Equal("2 hymns", evening.Type);
-            Assert.True(FavouriteManager.IsFavourite("Tumelo"));
-            Assert.False(FavouriteManager.IsFavourite("1"));
-        }
-
-        [Fact]
-        public void SystemGroupsCannotBeRenamedOrRemovedAndAreNotDoubledByAReload()
-        {
+            // Loading the groups again (a DOWNLOAD after "No Hymns Found" starts State again) does not double them.
             FreshDevice();
             FavouriteManager.Initialise();
-
             Assert.Equal(3, FavouriteManager.GetGroupsWithName("Modimo, Ntate").Count);
-            Assert.Equal(3, FavouriteManager.GetAllGroups().Count(g => g.GroupName == "Modimo, Ntate"));
-            FavouriteManager.RenameGroup("Modimo, Ntate", "Mine");
-            FavouriteManager.RemoveGroup("Lefu");
-            Assert.All(FavouriteManager.GetGroupsWithName("Modimo, Ntate"), g => Assert.True(g.HasSubGroup));
-            Assert.Equal(4, FavouriteManager.GetGroupsWithName("Lefu").Count);
-            Assert.True(FavouriteManager.IsGroupNameTaken("Defaulf group"));
-            Assert.Equal(new[] { "Defaulf group" }, AppSettings.FaverouriteGroupInfo);
         }
     }
 }

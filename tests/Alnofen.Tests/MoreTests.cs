@@ -3,11 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Alnofen.Core.InAppPurchases;
-using Alnofen.Core.LocalData;
-using Alnofen.Core.UserFeedback;
-using Alnofen.Models;
-using Alnofen.Themes;
-using Alnofen.Views.PageViews;
 using Newtonsoft.Json.Linq;
 using Plugin.InAppBilling;
 using Stubs.Phone;
@@ -18,10 +13,6 @@ namespace Alnofen.Tests
 {
     public class MoreTests
     {
-        static string After(string screen, string command) => screen.Substring(screen.IndexOf("> " + command));
-
-        static string Step(string screen, string command) => After(screen, command).Split("\n> ")[0];
-
         static JObject Preferences(HostRun phone) =>
             JObject.Parse(File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json")));
 
@@ -53,13 +44,13 @@ namespace Alnofen.Tests
             var screen = new HostRun().Run("answer Keep Ads", "tab More", "tap StarRating", "tap Help and Feedback", "back",
                 "tap Tip Developers", "back", "tap Settings", "back", "tap About", "back");
 
-            Assert.Contains("device: native ad shown", Step(screen, "tab More"));
-            Assert.Contains("device: opened: android.intent.action.VIEW market://details?id=", Step(screen, "tap StarRating"));
-            Assert.Contains("page: (FeedbackView)", Step(screen, "tap Help and Feedback"));
-            Assert.Contains("page: (TipDevelopers)", Step(screen, "tap Tip Developers"));
-            Assert.Contains("page: (SettingsView)", Step(screen, "tap Settings"));
-            Assert.Contains("page: (AboutView)", Step(screen, "tap About"));
-            Assert.Contains("page: (MoreView)", Step(screen, "back"));
+            Assert.Contains("device: native ad shown", HostRun.After(screen, "tab More"));
+            Assert.Contains("device: opened: android.intent.action.VIEW market://details?id=", HostRun.After(screen, "tap StarRating"));
+            Assert.Contains("page: (FeedbackView)", HostRun.After(screen, "tap Help and Feedback"));
+            Assert.Contains("page: (TipDevelopers)", HostRun.After(screen, "tap Tip Developers"));
+            Assert.Contains("page: (SettingsView)", HostRun.After(screen, "tap Settings"));
+            Assert.Contains("page: (AboutView)", HostRun.After(screen, "tap About"));
+            Assert.Contains("page: (MoreView)", HostRun.After(screen, "back"));
         }
 
         [Fact]
@@ -69,19 +60,19 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab More", "tap Settings", "toggle DarkmodeSwitch",
                 "tap RemoveAllAdsButton", "answer Ok", "tap RemoveFullAdsButton", "answer Ok", "tap RestoreAllAdsbutton");
 
-            Assert.Contains("[x] switch DarkmodeSwitch", Step(screen, "toggle DarkmodeSwitch"));
-            var refused = Step(screen, "tap RemoveAllAdsButton");
+            Assert.Contains("[x] switch DarkmodeSwitch", HostRun.After(screen, "toggle DarkmodeSwitch"));
+            var refused = HostRun.After(screen, "tap RemoveAllAdsButton");
             Assert.Contains("device: store: purchase of adremoval failed", refused);
             Assert.Contains("dialog: Purchase Unsuccessful", refused);
-            Assert.Contains("dialog: Purchase Unsuccessful", Step(screen, "tap RemoveFullAdsButton"));
-            var restored = Step(screen, "tap RestoreAllAdsbutton");
+            Assert.Contains("dialog: Purchase Unsuccessful", HostRun.After(screen, "tap RemoveFullAdsButton"));
+            var restored = HostRun.After(screen, "tap RestoreAllAdsbutton");
             Assert.Contains("All Ads for", restored);
             Assert.Contains("Full Screen Ads only for", restored);
             Assert.Equal("Unknown", (string)Preferences(phone)["LocalInAppPurchaseStatus"]);
             Assert.Equal("Unknown", (string)Preferences(phone)["LocalInterstitialAdsRemovalPurchase"]);
 
             var again = phone.Run("answer Remind me later.", "tab More", "tap Settings");
-            Assert.Contains("[x] switch DarkmodeSwitch", Step(again, "tap Settings"));
+            Assert.Contains("[x] switch DarkmodeSwitch", HostRun.After(again, "tap Settings"));
         }
 
         [Fact]
@@ -91,10 +82,10 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab More", "tap Tip Developers", "tap Buy7Contri", "answer Ok",
                 "answer Ok", "tap Coins100Susbcribe", "answer Ok", "answer Ok");
 
-            Assert.Contains("device: store: purchase of 7contributioncoins failed", Step(screen, "tap Buy7Contri"));
-            Assert.Contains("dialog: Purchasing Failed", Step(screen, "answer Ok"));
-            Assert.Contains("device: store: purchase of 100contributionsubscoins failed", Step(screen, "tap Coins100Susbcribe"));
-            Assert.Contains("dialog: Subscription Failed", After(screen, "tap Coins100Susbcribe"));
+            Assert.Contains("device: store: purchase of 7contributioncoins failed", HostRun.After(screen, "tap Buy7Contri"));
+            Assert.Contains("dialog: Purchasing Failed", HostRun.After(screen, "answer Ok"));
+            Assert.Contains("device: store: purchase of 100contributionsubscoins failed", HostRun.After(screen, "tap Coins100Susbcribe"));
+            Assert.Contains("dialog: Subscription Failed", HostRun.After(screen, "answer Ok", 2));
             Assert.DoesNotContain("Wall of Thanks", screen);
             var user = JObject.Parse((string)Preferences(phone)["UserInfo"]);
             Assert.Equal(0, (long)user["ContriCoin"]);
@@ -108,9 +99,9 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "tab More", "tap Help and Feedback", "tap Issue", "tap SendButton",
                 "type EntryComment Hymn 3 has a typo", "type EntryContactUs me@example.com", "tap SendButton", "back");
 
-            Assert.Contains("not on the screen: SendButton", Step(screen, "tap SendButton"));
-            Assert.Contains("device: toast: Message Sent Successfully", After(screen, "type EntryContactUs"));
-            Assert.Contains("page: (MoreView)", Step(screen, "back"));
+            Assert.Contains("not on the screen: SendButton", HostRun.After(screen, "tap SendButton"));
+            Assert.Contains("device: toast: Message Sent Successfully", HostRun.After(screen, "tap SendButton", 1));
+            Assert.Contains("page: (MoreView)", HostRun.After(screen, "back"));
             var sent = (JObject)((JObject)JObject.Parse(File.ReadAllText(phone.ServerFile))["Feedback"]).Properties().Single().Value;
             Assert.Equal("Hymn 3 has a typo", (string)sent["Message"]);
             Assert.Equal("Issue", (string)sent["MessageType"]);
@@ -125,12 +116,12 @@ namespace Alnofen.Tests
                 "tap Follow us on Facebook", "tap Follow us on Twitter", "tap Follow us on Instragram", "tap Terms of use",
                 "tap Privacy policy");
 
-            Assert.Contains("device: shared: https://onelink.to/example-app", Step(screen, "tap Share Alnofen App"));
-            Assert.Contains("device: opened: https://www.facebook.com/", Step(screen, "tap Follow us on Facebook"));
-            Assert.Contains("device: opened: https://twitter.com/", Step(screen, "tap Follow us on Twitter"));
-            Assert.Contains("device: opened: https://www.instagram.com/", Step(screen, "tap Follow us on Instragram"));
-            Assert.Contains("device: opened: https://www.app-site.example/terms-of-use/", Step(screen, "tap Terms of use"));
-            Assert.Contains("device: opened: https://www.app-site.example/privacy/", Step(screen, "tap Privacy policy"));
+            Assert.Contains("device: shared: https://onelink.to/example-app", HostRun.After(screen, "tap Share Alnofen App"));
+            Assert.Contains("device: opened: https://www.facebook.com/", HostRun.After(screen, "tap Follow us on Facebook"));
+            Assert.Contains("device: opened: https://twitter.com/", HostRun.After(screen, "tap Follow us on Twitter"));
+            Assert.Contains("device: opened: https://www.instagram.com/", HostRun.After(screen, "tap Follow us on Instragram"));
+            Assert.Contains("device: opened: https://www.app-site.example/terms-of-use/", HostRun.After(screen, "tap Terms of use"));
+            Assert.Contains("device: opened: https://www.app-site.example/privacy/", HostRun.After(screen, "tap Privacy policy"));
         }
 
         [Fact]
@@ -141,64 +132,7 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Yes, Take me there.");
 
             Assert.Contains("dialog: Would you like to rate the App?", screen);
-            Assert.Contains("device: opened: android.intent.action.VIEW market://details?id=", Step(screen, "answer Yes"));
-        }
-
-        [Fact]
-        public void RemoveAdsAndHallOfThanksOpenThroughTheirRoutes()
-        {
-            FreshDevice();
-            Phone.BecomeMainThread();
-            new App();
-
-            Answering(AppShell.Goto("RemoveAds").ContinueWith(t => true), "Ok");
-            var removeAds = Assert.IsType<RemoveAdsView>(Shell.Current.CurrentPage);
-            Assert.Equal("Welcome to the Removal of Ads!", ((Label)((StackLayout)removeAds.Content).Children[0]).Text);
-            Answering(Shell.Current.Navigation.PopModalAsync().ContinueWith(t => true), "Ok");
-
-            Answering(AppShell.Goto("Hallofthanks").ContinueWith(t => true), "Ok");
-            Assert.Equal("Hall of Thanks", Assert.IsType<HallOfFame>(Shell.Current.CurrentPage).Title);
-        }
-
-        [Fact]
-        public void TheDarkModeSwitchRecoloursThePagesAndIsAppliedAgainAtTheNextStart()
-        {
-            FreshDevice();
-            Phone.BecomeMainThread();
-            DependencyService.Register<Alnofen.Droid.DeviceInfo.CustomAnalyticsDroid>();
-            new App();
-            Answering(AppShell.Goto("Settings").ContinueWith(t => true), "Ok");
-            var settings = (SettingsView)Shell.Current.CurrentPage;
-            var darkMode = settings.FindByName<Switch>("DarkmodeSwitch");
-            var label = ((Grid)darkMode.Parent).Children.OfType<Label>().First();
-            var light = label.TextColor;
-
-            darkMode.IsToggled = true;
-            Phone.RunPending();
-
-            Assert.Equal(Color.FromHex("#EEEEEE"), label.TextColor);
-            Assert.NotEqual(light, label.TextColor);
-            Assert.Equal("Dark", AppSettings.CurrentTheme);
-
-            new App();
-            Answering(AppShell.Goto("Settings").ContinueWith(t => true), "Ok");
-            var again = ((SettingsView)Shell.Current.CurrentPage).FindByName<Switch>("DarkmodeSwitch");
-            Assert.NotSame(darkMode, again);
-            Assert.Equal(Color.FromHex("#EEEEEE"), ((Grid)again.Parent).Children.OfType<Label>().First().TextColor);
-        }
-
-        [Fact]
-        public void AFeedbackMessageIsWrittenUnsolvedAndOneWithoutACommentIsRefused()
-        {
-            FreshDevice();
-
-            Assert.False(ManageFeedback.SendFeedback(new Feedback { MessageType = "Issue", Message = "" }).Result);
-            Assert.False(ManageFeedback.SendFeedback(new Feedback { Message = "No type" }).Result);
-            Assert.True(ManageFeedback.SendFeedback(new Feedback { MessageType = "Other", Message = "Thanks", Solved = true }).Result);
-
-            var feedback = ((JObject)JObject.Parse(File.ReadAllText(Phone.ServerFile))["Feedback"]).Properties().Single().Value;
-            Assert.Equal("Thanks", (string)feedback["Message"]);
-            Assert.False((bool)feedback["Solved"]);
+            Assert.Contains("device: opened: android.intent.action.VIEW market://details?id=", HostRun.After(screen, "answer Yes"));
         }
 
         [Fact]

@@ -102,8 +102,6 @@ namespace Android.App
         public void CallActivityOnPause(Activity activity) => activity.OnPause();
 
         public void CallActivityOnStop(Activity activity) => activity.OnStop();
-
-        public void CallActivityOnNewIntent(Activity activity, Intent intent) => activity.OnNewIntent(intent);
     }
 
     /// <summary>A dialog; showing it puts it on the phone's screen.</summary>

@@ -28,8 +28,6 @@ namespace Android.Content
 
         public virtual PackageManager PackageManager => PackageManager.Device;
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-
         public virtual Java.Lang.Object GetSystemService(string name)
         {
             return name == PowerService ? new Android.OS.PowerManager() : null;
@@ -142,8 +140,6 @@ namespace Android.Content
             extras[name] = value;
             return this;
         }
-
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var value) ? value : null;
 
         /// <summary>Action, data, component, type and text, as the screen shows an opened intent.</summary>
         public override string ToString()

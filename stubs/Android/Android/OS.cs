@@ -10,8 +10,6 @@ namespace Android.OS
         readonly Dictionary<string, string> strings = new Dictionary<string, string>();
 
         public void PutString(string key, string value) => strings[key] = value;
-
-        public string GetString(string key) => strings.TryGetValue(key, out var value) ? value : null;
     }
 
     public enum BuildVersionCodes

@@ -200,8 +200,6 @@ namespace Xamarin.Forms.Platform.Android
         public static readonly BindableProperty RendererProperty =
             BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), null);
 
-        public static IVisualElementRenderer GetRenderer(VisualElement element) => (IVisualElementRenderer)element.GetValue(RendererProperty);
-
         public static void SetRenderer(VisualElement element, IVisualElementRenderer renderer) => element.SetValue(RendererProperty, renderer);
     }
 

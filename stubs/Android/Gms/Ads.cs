@@ -153,11 +153,6 @@ namespace Android.Gms.Ads
         {
             IsPaused = false;
         }
-
-        public void Destroy()
-        {
-            AdListener = null;
-        }
     }
 
     public class AdView : BaseAdView

@@ -38,8 +38,6 @@ namespace Android.Gms.Tasks
 
         internal System.Threading.Tasks.Task<Java.Lang.Object> Inner { get; }
 
-        public bool IsComplete => Inner.IsCompleted;
-        public bool IsSuccessful => Inner.Status == System.Threading.Tasks.TaskStatus.RanToCompletion;
         public Java.Lang.Object Result => Inner.Result;
     }
 

@@ -280,7 +280,7 @@ namespace Stubs.Phone
                         Walk(views[carousel.Position], depth + 1, items);
                     break;
                 case ModalityLayout modality:
-                    Walk(modality.MainContent, depth, items);
+                    Walk(modality.Content, depth, items);
                     foreach (var sheet in modality.Behaviors.OfType<SheetBehavior>())
                         if (sheet.IsOpen)
                         {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Alnofen.Services
 {
@@ -13,10 +12,6 @@ namespace Alnofen.Services
         void TrackCrashLog(string message);
 
         void TrackEvent(string eventName);
-
-        void TrackEvent(string eventName, string paramName, object ParamValue);
-
-        void TrackEvent(string eventName, Dictionary<string, object> Params);
 
         void TrackScreen(string screenName);
     }

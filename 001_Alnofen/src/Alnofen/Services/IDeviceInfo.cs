@@ -7,22 +7,10 @@ namespace Alnofen.Services
     /// </summary>
     public interface IDeviceInfo
     {
-        bool IsBatteryOptimizationIgnored();
-
-        bool IsNotificationsEnabled();
-
-        bool DeviceHasDoze();
-
-        void LoadBatteryOptimizationWindow();
-
         /// <summary>
         /// Id of this installation of the app
         /// </summary>
         Task<string> GetDeviceId();
-
-        Task<bool> RequestNotifiationPermission();
-
-        bool IsNotificationsSupported();
 
         /// <summary>
         /// Opens the app's page in the store

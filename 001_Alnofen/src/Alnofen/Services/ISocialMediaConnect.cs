@@ -5,6 +5,5 @@ namespace Alnofen.Services
     /// </summary>
     public interface ISocialMediaConnect
     {
-        void SendTwitterMessage(string text, string link = "");
     }
 }

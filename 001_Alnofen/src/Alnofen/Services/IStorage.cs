@@ -8,11 +8,6 @@ namespace Alnofen.Services
     public interface IStorage
     {
         /// <summary>
-        /// Path (uri) of a drawable resource
-        /// </summary>
-        string GetResourcePath(string resourceId);
-
-        /// <summary>
         /// Full path of a file in the app's private folder
         /// </summary>
         string PrivateInternalFilePath(string FileName);

@@ -5,12 +5,11 @@ namespace Alnofen.Controls
 {
     /// <summary>
     /// Shows the native ad that the platform preloads (NativeAdLoaderDroid on Android).
-    /// The platform's renderer listens to ParentAppearing and ParentDisappearing.
+    /// The platform's renderer listens to ParentAppearing.
     /// </summary>
     public class MyNativeAd : View
     {
         public static event EventHandler ParentAppearing;
-        public static event EventHandler ParentDisappearing;
 
         public static void OnAppearing()
         {
@@ -19,7 +18,6 @@ namespace Alnofen.Controls
 
         public static void OnDisappearing()
         {
-            ParentDisappearing?.Invoke(null, null);
         }
     }
 }
