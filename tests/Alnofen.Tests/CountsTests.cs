@@ -30,7 +30,7 @@ namespace Alnofen.Tests
             Assert.Contains("\"LocalLikes\": \"{}\"", preferences);
 
             var screen = phone.Run("answer Remind me later.", "select Thelist 0");
-            var hymn = screen.Substring(screen.IndexOf("> select Thelist 0")).Split('\n').Select(l => l.Trim()).ToList();
+            var hymn = HostRun.After(screen, "select Thelist 0").Split('\n').Select(l => l.Trim()).ToList();
             var love = hymn.FindIndex(l => l.StartsWith("[LoveButton"));
             Assert.Equal("[LoveButton (red_love)]", hymn[love]);
             Assert.Equal("4", hymn[love + 1]);
@@ -49,7 +49,7 @@ namespace Alnofen.Tests
             var phone = new HostRun(server.ToString());
             var screen = phone.Run("answer Keep Ads", "tab Search");
 
-            var search = screen.Substring(screen.IndexOf("> tab Search"));
+            var search = HostRun.After(screen, "tab Search");
             var titles = new[] { "Tsela e Kgolo", "Aleluya, Tumelo", "Lerato la Ntate", "Re a Go Boka Morena", "Kgotso Hodimo", "Pula ya Mohau" };
             Assert.All(titles, t => Assert.Contains(t, search));
             Assert.Equal(titles, titles.OrderBy(t => search.IndexOf(t)));
@@ -65,9 +65,9 @@ namespace Alnofen.Tests
             var phone = new HostRun();
             var screen = phone.Run("answer Keep Ads", "action Inspiration", "action Search", "action Favourites");
 
-            Assert.Contains("tabs: Alnofen  Search  [Inspiration]  More", screen.Substring(screen.IndexOf("> action Inspiration")));
-            Assert.Contains("tabs: Alnofen  [Search]  Inspiration  More", screen.Substring(screen.IndexOf("> action Search")));
-            Assert.Contains("top tabs: Alnofen  [Favourites]", screen.Substring(screen.IndexOf("> action Favourites")));
+            Assert.Contains("tabs: Alnofen  Search  [Inspiration]  More", HostRun.After(screen, "action Inspiration"));
+            Assert.Contains("tabs: Alnofen  [Search]  Inspiration  More", HostRun.After(screen, "action Search"));
+            Assert.Contains("top tabs: Alnofen  [Favourites]", HostRun.After(screen, "action Favourites"));
 
             // a first start on an empty server: the shortcut waits until the hymns come with DOWNLOAD
             var early = new HostRun("{}");
@@ -84,7 +84,7 @@ namespace Alnofen.Tests
 
             var before = screen.Substring(screen.IndexOf("> action Search"), screen.IndexOf("> answer DOWNLOAD") - screen.IndexOf("> action Search"));
             Assert.Contains("tabs: [Alnofen]  Search", before);
-            Assert.Contains("tabs: Alnofen  [Search]  Inspiration  More", screen.Substring(screen.IndexOf("> answer DOWNLOAD")));
+            Assert.Contains("tabs: Alnofen  [Search]  Inspiration  More", HostRun.After(screen, "answer DOWNLOAD"));
         }
     }
 }

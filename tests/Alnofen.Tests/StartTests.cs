@@ -17,7 +17,7 @@ namespace Alnofen.Tests
             Assert.True(home.IndexOf("Re a Go Boka Morena") < numeric && numeric < home.IndexOf("Kgotso Hodimo"));
             var alpha = home.Substring(home.IndexOf("beside: Alphabetical"));
             Assert.True(alpha.IndexOf("Aleluya, Tumelo") < alpha.IndexOf("Kgotso Hodimo"));
-            Assert.Contains("page: (SearchView)", screen.Substring(screen.IndexOf("> tab Search")));
+            Assert.Contains("page: (SearchView)", HostRun.After(screen, "tab Search"));
             Assert.Contains("Tumelo", File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json")));
         }
 
@@ -27,7 +27,7 @@ namespace Alnofen.Tests
             var phone = new HostRun("{}");
             var screen = phone.Run("answer Keep Ads", "answer DOWNLOAD");
 
-            Assert.Contains("dialog: No Hymns Found", screen.Substring(screen.IndexOf("> answer DOWNLOAD")));
+            Assert.Contains("dialog: No Hymns Found", HostRun.After(screen, "answer DOWNLOAD"));
             Assert.DoesNotContain("app error", screen);
         }
     }
