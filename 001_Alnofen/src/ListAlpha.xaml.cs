@@ -86,7 +86,7 @@ namespace Alnofen.Views.PageViews
                 Thelist.SelectedItem = null;
                 var song = new SongItem { Identifier = hym.Identifier, Search = "" };
 
-                string serializedDSong = JsonSerialize.Serialize(song);
+                string serializedDSong = song.Serialize();
                 await AppShell.Goto(ShellRoutes.HymnViewlink, serializedDSong, "SerializedSession");
             }
         }

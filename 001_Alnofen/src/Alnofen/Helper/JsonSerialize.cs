@@ -65,11 +65,11 @@ namespace Alnofen.Helper
         /// serializes the object to strings
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="objectToSerialize"></param>
+        /// <param name="input"></param>
         /// <returns>json serialization</returns>
-        public static string Serialize<T>(T objectToSerialize)
+        public static string Serialize<T>(this T input)
         {
-            return JsonConvert.SerializeObject(objectToSerialize);
+            return JsonConvert.SerializeObject(input);
         }
         /// <summary>
         /// serializes the object with type names

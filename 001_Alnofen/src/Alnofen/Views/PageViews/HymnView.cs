@@ -19,7 +19,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.White.ToHex().Remove(0,1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
 
         private async void Art5_Clicked(object sender, EventArgs e)
@@ -34,7 +34,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.White.ToHex().Remove(0, 1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
 
         private async void Art6_Clicked(object sender, EventArgs e)
@@ -49,7 +49,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.White.ToHex().Remove(0, 1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
 
         private async void Art7_Clicked(object sender, EventArgs e)
@@ -64,7 +64,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.White.ToHex().Remove(0, 1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
 
         private async void Art8_Clicked(object sender, EventArgs e)
@@ -79,7 +79,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.Black.ToHex().Remove(0, 1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
 
         private async void Art9_Clicked(object sender, EventArgs e)
@@ -94,7 +94,7 @@ namespace Alnofen.Views.PageViews
                 Paragraph = SelectedVerses,
                 ColorHex = Color.Black.ToHex().Remove(0, 1)
             };
-            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), nameof(SerializedSession));
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(input: imageModel), nameof(SerializedSession));
         }
     }
 }
