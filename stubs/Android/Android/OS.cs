@@ -1,15 +1,15 @@
 // Stand-in for Android.OS (Mono.Android): bundles, the device's build (a current Android version), the power manager,
 // file descriptors and the public storage folders (in the device folder).
-using System.Collections.Generic;
 using Stubs.Phone;
 
 namespace Android.OS
 {
+    /// <summary>Only the analytics put values in a bundle, and analytics do nothing here: nothing reads them.</summary>
     public class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, string> strings = new Dictionary<string, string>();
-
-        public void PutString(string key, string value) => strings[key] = value;
+        public void PutString(string key, string value)
+        {
+        }
     }
 
     public enum BuildVersionCodes

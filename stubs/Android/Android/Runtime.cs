@@ -60,7 +60,6 @@ namespace Android.Runtime
     {
         DoNotTransfer = 0,
         TransferLocalRef = 1,
-        TransferGlobalRef = 2,
     }
 
     public struct JValue

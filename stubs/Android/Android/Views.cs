@@ -17,7 +17,6 @@ namespace Android.Views
     {
         None = 0,
         Software = 1,
-        Hardware = 2,
     }
 
     public class Window : Java.Lang.Object

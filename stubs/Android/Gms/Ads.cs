@@ -131,7 +131,6 @@ namespace Android.Gms.Ads
         public string AdUnitId { get; set; }
         public AdSize AdSize { get; set; }
         public AdListener AdListener { get; set; }
-        public bool IsPaused { get; private set; }
 
         /// <summary>Loads a blank banner; the first load of this view shows on the screen.</summary>
         public void LoadAd(AdRequest request)
@@ -144,14 +143,13 @@ namespace Android.Gms.Ads
             });
         }
 
+        /// <summary>A blank ad has nothing to pause.</summary>
         public void Pause()
         {
-            IsPaused = true;
         }
 
         public void Resume()
         {
-            IsPaused = false;
         }
     }
 

@@ -26,8 +26,6 @@ namespace Xamarin.Forms
 
     public sealed class BindableProperty
     {
-        public static readonly object UnsetValue = new object();
-
         BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode,
             BindingPropertyChangedDelegate propertyChanged, bool attached)
         {
@@ -125,8 +123,6 @@ namespace Xamarin.Forms
             set => SetValue(BindingContextProperty, value);
         }
 
-        internal object InheritedContext => inheritedContext;
-
         public object GetValue(BindableProperty property)
         {
             if (property == null) throw new ArgumentNullException(nameof(property));
@@ -153,13 +149,6 @@ namespace Xamarin.Forms
                 slot.Bindings[(int)Layer.Local] = null;
             }
             SetLayerValue(property, Layer.Local, converted, false);
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            if (!slots.TryGetValue(property, out var slot)) return;
-            slot.Keys[(int)Layer.Local] = null;
-            ClearLayerValue(property, Layer.Local);
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)

@@ -88,11 +88,6 @@ namespace Xamarin.Forms
             OnChildRemoved(child);
         }
 
-        internal void ClearLogicalChildren()
-        {
-            foreach (var child in logicalChildren.ToList()) RemoveLogicalChild(child);
-        }
-
         /// <summary>The element was moved in the tree: resources found through its ancestors may differ now.</summary>
         internal virtual void OnAncestorChanged()
         {
@@ -110,13 +105,6 @@ namespace Xamarin.Forms
                     return app.Resources.TryGetValue(key, out value);
             }
             return base.TryFindResource(key, out value);
-        }
-
-        internal Page ParentPage()
-        {
-            for (var e = Parent; e != null; e = e.Parent)
-                if (e is Page p) return p;
-            return null;
         }
     }
 

@@ -232,15 +232,6 @@ namespace Xamarin.Forms
             return await Phone.ShowDialog(dialog) == accept;
         }
 
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            var dialog = new Dialog { Title = title, Cancel = cancel };
-            dialog.Buttons.AddRange(buttons.Where(b => b != null));
-            if (cancel != null) dialog.Buttons.Add(cancel);
-            if (destruction != null) dialog.Buttons.Add(destruction);
-            return Phone.ShowDialog(dialog);
-        }
-
         public Task<string> DisplayPromptAsync(string title, string message, string accept = "OK", string cancel = "Cancel",
             string placeholder = null)
         {

@@ -188,7 +188,6 @@ namespace Xamarin.Forms
         public static readonly LayoutOptions Center = new LayoutOptions(LayoutAlignment.Center, false);
         public static readonly LayoutOptions End = new LayoutOptions(LayoutAlignment.End, false);
         public static readonly LayoutOptions Fill = new LayoutOptions(LayoutAlignment.Fill, false);
-        public static readonly LayoutOptions StartAndExpand = new LayoutOptions(LayoutAlignment.Start, true);
         public static readonly LayoutOptions CenterAndExpand = new LayoutOptions(LayoutAlignment.Center, true);
         public static readonly LayoutOptions EndAndExpand = new LayoutOptions(LayoutAlignment.End, true);
         public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
@@ -258,8 +257,7 @@ namespace Xamarin.Forms
     public enum TextDecorations
     {
         None = 0,
-        Underline = 1 << 0,
-        Strikethrough = 1 << 1
+        Underline = 1 << 0
     }
 
     public enum TextTransform
@@ -344,11 +342,8 @@ namespace Xamarin.Forms
     [Flags]
     public enum PresentationMode
     {
-        NotAnimated = 1,
         Animated = 1 << 1,
-        Modal = 1 << 2,
-        ModalAnimated = Animated | Modal,
-        ModalNotAnimated = NotAnimated | Modal
+        Modal = 1 << 2
     }
 
     public class TextChangedEventArgs : EventArgs

@@ -9,15 +9,5 @@ namespace Alnofen.Controls
         returnType: typeof(Color),
         declaringType: typeof(ImageButtonTintEffectExtensions),
         defaultValue: Color.Default);
-
-        public static Color GetTintColor(BindableObject view)
-        {
-            return (Color)view.GetValue(TintColorProperty);
-        }
-
-        public static void SetTintColor(BindableObject view, Color value)
-        {
-            view.SetValue(TintColorProperty, value);
-        }
     }
 }
