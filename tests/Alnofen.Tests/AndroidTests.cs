@@ -5,6 +5,7 @@ using Alnofen.Droid;
 using Alnofen.Droid.Database;
 using Alnofen.Services;
 using Firebase.Installations;
+using Plugin.InAppBilling;
 using Stubs.Phone;
 using Xamarin.Forms;
 using Xunit;
@@ -41,6 +42,24 @@ namespace Alnofen.Tests
         }
 
         [Fact]
+        public void NoBannerLoadsAtAResumeOnceAdsAreRemoved()
+        {
+            string screen;
+            var purchase = new InAppBillingPurchase { Id = "1", ProductId = "adremoval", PurchaseToken = "t", State = PurchaseState.Purchased };
+            lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Add(purchase);
+            try
+            {
+                screen = new HostRun().RunHere("answer Keep Ads", "tab More", "tap Settings", "tap RemoveAllAdsButton", "answer Ok", "sleep", "resume");
+            }
+            finally
+            {
+                lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Remove(purchase);
+            }
+            Assert.Contains("dialog: Purchase Success", HostRun.After(screen, "tap RemoveAllAdsButton"));
+            Assert.DoesNotContain("banner ad loaded", HostRun.After(screen, "resume"));
+        }
+
+        [Fact]
         public void StorageWorksOnTheDeviceFolderAndDeletesOnlyTempFiles()
         {
             FreshDevice();
@@ -60,6 +79,7 @@ namespace Alnofen.Tests
             Assert.False(File.Exists(temp));
             Assert.True(File.Exists(kept));
             var saved = Directory.GetFiles(Path.Combine(Phone.DeviceFolder, "Pictures")).Single();
+            Assert.Equal("Art.jpg", Path.GetFileName(saved));
             Assert.Equal(SkiaSharp.SKBitmap.DecodeBounds(saved).Width, storage.GetResource("alnofenartboard1").Width);
             Assert.Equal("saved to gallery: " + Path.GetRelativePath(Phone.DeviceFolder, saved), Phone.TakeLog().Single());
         }

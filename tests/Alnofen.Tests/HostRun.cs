@@ -32,6 +32,30 @@ namespace Alnofen.Tests
             return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
         }
 
+        /// <summary>Runs the host in this process: the test's own calls to the stand-ins reach the app, and an app
+        /// started here before stays in memory, as when Android starts the activity again.</summary>
+        public string RunHere(params string[] commands)
+        {
+            Environment.SetEnvironmentVariable("ALNOFEN_DEVICE_DIR", DeviceFolder);
+            Environment.SetEnvironmentVariable("ALNOFEN_SERVER_FILE", ServerFile);
+            var (input, output, error) = (Console.In, Console.Out, Console.Error);
+            var screen = new StringWriter();
+            Console.SetIn(new StringReader(string.Join("\n", commands) + "\nquit\n"));
+            Console.SetOut(screen);
+            Console.SetError(TextWriter.Null);
+            try
+            {
+                Alnofen.Host.Program.Main();
+            }
+            finally
+            {
+                Console.SetIn(input);
+                Console.SetOut(output);
+                Console.SetError(error);
+            }
+            return screen.ToString();
+        }
+
         /// <summary>Runs the app once with these commands (one a line); `quit` is added at the end.</summary>
         public string Run(params string[] commands)
         {

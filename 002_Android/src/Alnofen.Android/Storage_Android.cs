@@ -68,7 +68,7 @@ namespace Alnofen.Droid
             var parcelFileDescriptor = Android.App.Application.Context.ContentResolver.OpenFileDescriptor(uri, "r");
             var fileDescriptor = parcelFileDescriptor.FileDescriptor;
             var image = BitmapFactory.DecodeFileDescriptor(fileDescriptor);
-            SaveImage(image, Android.App.Application.Context, "");
+            SaveImage(image, Android.App.Application.Context, "", desiredName);
         }
 
         public SKBitmap GetResource(string resourceName)
@@ -80,12 +80,13 @@ namespace Alnofen.Droid
             return SKBitmap.FromImage(image.ToSKImage());
         }
 
-        private void SaveImage(Android.Graphics.Bitmap bitmap, Context context, string folderName)
+        private void SaveImage(Android.Graphics.Bitmap bitmap, Context context, string folderName, string fileName)
         {
             if (Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
             {
                 var values = contentValues();
                 values.Put(MediaStore.Images.ImageColumns.RelativePath, "Pictures/" + folderName);
+                values.Put(MediaStore.Images.ImageColumns.DisplayName, fileName);
                 values.Put(MediaStore.Images.ImageColumns.IsPending, true);
                 var uri = context.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, values);
                 if (uri != null)
@@ -102,8 +103,7 @@ namespace Alnofen.Droid
                 {
                     directory.Mkdirs();
                 }
-                var fileName = Java.Lang.JavaSystem.CurrentTimeMillis() + ".jpg";
-                var file = new Java.IO.File(directory, fileName);
+                var file = new Java.IO.File(directory, System.IO.Path.GetFileNameWithoutExtension(fileName) + "_" + Java.Lang.JavaSystem.CurrentTimeMillis() + ".jpg");
                 saveImageToStream(bitmap, new FileStream(file.AbsolutePath, FileMode.CreateNew));
                 if (file.AbsolutePath != null)
                 {

@@ -195,7 +195,10 @@ namespace Android.Content
                 Directory.CreateDirectory(folder);
                 var mime = (string)values.Get(Android.Provider.MediaStore.Images.ImageColumns.MimeType) ?? "image/jpeg";
                 var extension = mime.Substring(mime.IndexOf('/') + 1);
-                var name = (values.Get(Android.Provider.MediaStore.Images.ImageColumns.DateTaken) ?? Java.Lang.JavaSystem.CurrentTimeMillis()).ToString();
+                // The file is named after the display name, else the time taken; the type's extension is added when it has none.
+                var name = (values.Get(Android.Provider.MediaStore.Images.ImageColumns.DisplayName) ?? values.Get(Android.Provider.MediaStore.Images.ImageColumns.DateTaken) ?? Java.Lang.JavaSystem.CurrentTimeMillis()).ToString();
+                if (Path.HasExtension(name))
+                    (name, extension) = (Path.GetFileNameWithoutExtension(name), Path.GetExtension(name).Substring(1));
                 path = Path.Combine(folder, name + "." + extension);
                 for (int i = 1; File.Exists(path); i++)
                     path = Path.Combine(folder, name + " (" + i + ")." + extension);

@@ -156,6 +156,7 @@ namespace Android.Provider
                 public const string DateAdded = "date_added";
                 public const string DateTaken = "datetaken";
                 public const string RelativePath = "relative_path";
+                public const string DisplayName = "_display_name";
                 public const string IsPending = "is_pending";
             }
         }

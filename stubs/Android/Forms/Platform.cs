@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android: the activity that hosts a Forms application (its lifecycle drives the
 // app's OnStart/OnSleep/OnResume, the back key goes to the page on top), Forms.Init (registers the [Dependency] and
 // [ExportRenderer] attributes of the app's assemblies), and view renderers, created once per element when the page
-// that holds the element is shown.
+// that holds the element is shown, and disposed when the page is taken off the navigation stack.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -41,6 +41,7 @@ namespace Xamarin.Forms
             if (!subscribed)
             {
                 Registrar.PageShown += CreateRenderers;
+                Registrar.PageRemoved += DisposeRenderers;
                 subscribed = true;
             }
             IsInitialized = true;
@@ -55,6 +56,16 @@ namespace Xamarin.Forms
                 var renderer = (Platform.Android.IVisualElementRenderer)Activator.CreateInstance(rendererType, Context ?? global::Android.App.Application.Context);
                 rendered.Add(element, renderer);
                 renderer.SetElement((VisualElement)element);
+            }
+        }
+
+        static void DisposeRenderers(Page page)
+        {
+            foreach (var element in Descendants(page))
+            {
+                if (!rendered.TryGetValue(element, out var renderer)) continue;
+                rendered.Remove(element);
+                ((IDisposable)renderer).Dispose();
             }
         }
 

@@ -618,13 +618,16 @@ namespace Xamarin.Forms.Internals
     {
     }
 
-    /// <summary>Renderer registrations ([assembly: ExportRenderer]) and the signal that a page is on screen, so that
-    /// the Android stand-in can create the renderers of its elements.</summary>
+    /// <summary>Renderer registrations ([assembly: ExportRenderer]) and the signals that a page is on screen or gone, so
+    /// that the Android stand-in can create and dispose the renderers of its elements.</summary>
     public static class Registrar
     {
         static readonly Dictionary<Type, Type> renderers = new Dictionary<Type, Type>();
 
         public static event Action<Page> PageShown;
+
+        /// <summary>A page taken off the navigation stack: the Android stand-in disposes the renderers of its elements.</summary>
+        public static event Action<Page> PageRemoved;
 
         public static void RegisterRenderer(Type view, Type renderer)
         {
@@ -643,5 +646,7 @@ namespace Xamarin.Forms.Internals
         }
 
         internal static void RaisePageShown(Page page) => PageShown?.Invoke(page);
+
+        internal static void RaisePageRemoved(Page page) => PageRemoved?.Invoke(page);
     }
 }

@@ -161,6 +161,7 @@ namespace Xamarin.Forms
             var page = app.ModalStack[app.ModalStack.Count - 1];
             app.ModalStack.RemoveAt(app.ModalStack.Count - 1);
             Application.Refresh();
+            Internals.Registrar.RaisePageRemoved(page);
             page.Parent = null;
             return page;
         }

@@ -220,6 +220,7 @@ namespace Xamarin.Forms
             var page = stack[stack.Count - 1];
             stack.RemoveAt(stack.Count - 1);
             Shell?.Changed();
+            Internals.Registrar.RaisePageRemoved(page);
             page.Parent = null;
             return page;
         }

@@ -31,7 +31,7 @@ namespace CrossApp.Droid.Ads.Banner
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (Element != null && Element.AdUnitId != null && Element.AdUnitId != "")
+                if (Element != null && Element.AdUnitId != null && Element.AdUnitId != "" && !PurchaseManager.AdRemovalLocalPurchaseIsActive())
                 {
                     adView = CreateNativeAdControl();
                     SetNativeControl(adView);
@@ -166,6 +166,16 @@ namespace CrossApp.Droid.Ads.Banner
             {
                 IsOnNewElement = true;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Xamarin.Essentials.DeviceDisplay.MainDisplayInfoChanged -= DeviceDisplay_MainDisplayInfoChanged;
+                Alnofen.App.AppPauseStateChanged -= App_AppPauseStateChanged;
+            }
+            base.Dispose(disposing);
         }
 
         private Android.Gms.Ads.AdView CreateNativeAdControl()

@@ -27,6 +27,13 @@ namespace Alnofen.Droid.Ads.NativeAdvanced
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                MyNativeAd.ParentAppearing -= MyNativeAd_ParentAppearing;
+            base.Dispose(disposing);
+        }
+
         private void ShowAd()
         {
             var ad = NativeAdLoaderDroid.GetAd();
