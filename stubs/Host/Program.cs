@@ -25,17 +25,26 @@ namespace Alnofen.Host
                 android.CallActivityOnResume(activity);
             };
             Screen.Back = () => activity.OnBackPressed();
-            // What the app writes to the console goes to the phone's log (standard error), not onto its screen.
-            var screen = Console.Out;
-            Console.SetOut(Console.Error);
-            Screen.Run(Console.In, screen, () =>
+            Action launch = () =>
             {
                 activity = new Alnofen.Droid.MainActivity();
                 android.CallActivityOnCreate(activity, null);
                 android.CallActivityOnStart(activity);
                 android.CallActivityOnResume(activity);
                 Phone.RunPending();
-            });
+            };
+            // A change that the activity does not handle (the phone's language, say): Android stops it and creates
+            // MainActivity again in the same process, so what the first one left in memory stays there.
+            Screen.Recreate = () =>
+            {
+                android.CallActivityOnPause(activity);
+                android.CallActivityOnStop(activity);
+                launch();
+            };
+            // What the app writes to the console goes to the phone's log (standard error), not onto its screen.
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
+            Screen.Run(Console.In, screen, launch);
             return 0;
         }
     }

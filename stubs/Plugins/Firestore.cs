@@ -115,6 +115,8 @@ namespace Plugin.Firebase.Firestore
 
         IQuery WhereGreaterThan(string field, object value);
 
+        IQuery LimitedTo(int limit);
+
         Task<IQuerySnapshot<T>> GetDocumentsAsync<T>(Source source);
     }
 
@@ -513,24 +515,28 @@ namespace Plugin.Firebase.Firestore
         protected readonly string collection;
         readonly List<(string field, object value)> greaterThan;
         readonly List<(string field, bool descending)> order;
+        readonly int? limit;
 
         public Query(string collection)
-            : this(collection, new List<(string, object)>(), new List<(string, bool)>())
+            : this(collection, new List<(string, object)>(), new List<(string, bool)>(), null)
         {
         }
 
-        Query(string collection, List<(string, object)> greaterThan, List<(string, bool)> order)
+        Query(string collection, List<(string, object)> greaterThan, List<(string, bool)> order, int? limit)
         {
             this.collection = collection;
             this.greaterThan = greaterThan;
             this.order = order;
+            this.limit = limit;
         }
 
         public IQuery OrderBy(string field, bool descending) =>
-            new Query(collection, greaterThan, order.Append((field, descending)).ToList());
+            new Query(collection, greaterThan, order.Append((field, descending)).ToList(), limit);
 
         public IQuery WhereGreaterThan(string field, object value) =>
-            new Query(collection, greaterThan.Append((field, value)).ToList(), order);
+            new Query(collection, greaterThan.Append((field, value)).ToList(), order, limit);
+
+        public IQuery LimitedTo(int limit) => new Query(collection, greaterThan, order, limit);
 
         public Task<IQuerySnapshot<T>> GetDocumentsAsync<T>(Source source) => Store.Run(() => Store.Use(root =>
         {
@@ -557,7 +563,7 @@ namespace Plugin.Firebase.Firestore
                 }
                 return string.CompareOrdinal(a.id, b.id);
             });
-            var snapshots = list
+            var snapshots = list.Take(limit ?? list.Count)
                 .Select(d => (IDocumentSnapshot<T>)new DocumentSnapshot<T>(Store.DecodeDocument<T>(d.id, d.fields), new DocumentReference(collection, d.id)))
                 .ToList();
             return ((IQuerySnapshot<T>)new QuerySnapshot<T>(snapshots), false);

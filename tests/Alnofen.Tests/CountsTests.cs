@@ -68,6 +68,9 @@ namespace Alnofen.Tests
             Assert.Contains("tabs: Alnofen  Search  [Inspiration]  More", HostRun.After(screen, "action Inspiration"));
             Assert.Contains("tabs: Alnofen  [Search]  Inspiration  More", HostRun.After(screen, "action Search"));
             Assert.Contains("top tabs: Alnofen  [Favourites]", HostRun.After(screen, "action Favourites"));
+            // the activity created again while the first app is still in memory: the new app takes each shortcut
+            screen = new HostRun().Run("answer Keep Ads", "recreate", "answer Remind me later.", "action Search", "action Favourites");
+            Assert.Contains("top tabs: Alnofen  [Favourites]", HostRun.After(screen, "action Favourites"));
 
             // a first start on an empty server: the shortcut waits until the hymns come with DOWNLOAD
             var early = new HostRun("{}");

@@ -47,7 +47,7 @@ namespace Alnofen.Tests
 
             Assert.Equal(new[] { "u1", "u2", "u3" }, (await DatabaseOperation.GetAlldocumentsServer<Users>("Users")).Select(u => u.DocumentName));
             Assert.Equal(3, (await DatabaseOperation.GetAlldocumentsCache<Users>("Users")).Count);
-            Assert.Equal(3, (await DatabaseOperation.GetBatchDocumentsServer("Users", 1, new Users())).Count);
+            Assert.Equal(new[] { "Ann" }, (await DatabaseOperation.GetBatchDocumentsServer("Users", 1, new Users())).Select(u => u.Username));
             Assert.Equal("u2", (await DatabaseOperation.GetAlldocumentsSnapshotServer<Users>("Users"))[1].Reference.Id);
             var top = await DatabaseOperation.GetLimitedDocumentsServer<Users>("Users", 2);
             Assert.Equal(new[] { "u2", "u3", "u1" }, top.DocumentIds);
@@ -95,14 +95,21 @@ namespace Alnofen.Tests
             var latest = await DatabaseManager.ReadOnlineDataLatest<Users>("Users", "LatestTime", new DateTimeOffset(2026, 1, 15, 0, 0, 0, TimeSpan.Zero));
             Assert.Equal(new[] { "u3", "u2" }, latest.Select(u => u.DocumentName));
 
-            var id = await DatabaseManager.AddDocument(new Users { Username = "Dan", ContriCoin = 1 }, "Users");
+            var searches = new Dictionary<string, long> { { "3", 2 } };
+            var id = await DatabaseManager.AddDocument(new Users { Username = "Dan", ContriCoin = 1, SearchNums = searches }, "Users");
             Assert.Equal("Dan", (string)Doc("Users", id)["Username"]);
-            DatabaseManager.AddDocumentWithCustomID(new PurchaseInfo { PurchaseId = "x", Contributions = 60 }, "Purchases", "p1");
+            Assert.True(Time(Doc("Users", id)) >= start);
+            Assert.Equal("{\"3\":2}", (string)Doc("Users", id)["SearchNums"]);
+            await DatabaseManager.AddDocumentWithCustomID(new PurchaseInfo { PurchaseId = "x", Contributions = 60 }, "Purchases", "p1");
             Assert.Equal(60, (long)Doc("Purchases", "p1")["Contributions"]);
             Assert.True(Time(Doc("Purchases", "p1")) >= start);
+            await DatabaseManager.AddDocumentWithCustomID(new PurchaseInfo { Contributions = 70 }, "Purchases", "p3");
+            Assert.Equal(70, (long)Doc("Purchases", "p3")["Contributions"]);
             await DatabaseManager.UpdateDocument(new PurchaseInfo { PurchaseId = "y", Contributions = 80 }, "Purchases", "p1");
             Assert.Equal(80, (long)Doc("Purchases", "p1")["Contributions"]);
             Assert.Equal("y", (string)Doc("Purchases", "p1")["PurchaseId"]);
+            await DatabaseManager.UpdateDocument(new Users { Username = "Ann", SearchNums = searches }, "Users", "u1");
+            Assert.Equal("{\"3\":2}", (string)Doc("Users", "u1")["SearchNums"]);
         }
 
         [Fact]
@@ -110,19 +117,18 @@ namespace Alnofen.Tests
         {
             FreshPhone();
 
-            // writes to a missing document are dropped, nothing is created
-            await DatabaseOperation.UpdateDocument("Users", "nobody", "Score", 1L);
+            // updates of a missing document fail (the increments are dropped), nothing is created
+            await Assert.ThrowsAnyAsync<Exception>(() => DatabaseOperation.UpdateDocument("Users", "nobody", "Score", 1L));
             await DatabaseOperation.WriteIncreament<Users>("Users", "nobody", "Score", 1);
             await DatabaseOperation.WriteIncreament("Users", "nobody", new Dictionary<string, long> { { "Score", 1 } });
-            DatabaseManager.AddDocumentWithCustomID(new PurchaseInfo(), "Purchases", "nobody");
-            await DatabaseManager.UpdateDocument(new PurchaseInfo(), "Purchases", "nobody");
+            await Assert.ThrowsAnyAsync<Exception>(() => DatabaseManager.UpdateDocument(new PurchaseInfo(), "Purchases", "nobody"));
+            await Assert.ThrowsAnyAsync<ArgumentException>(() => DatabaseManager.AddDocumentWithCustomID(new PurchaseInfo(), "Purchases", ""));
             Assert.Null(Doc("Users", "nobody"));
             Assert.Null(Doc("Purchases", "nobody"));
             // a document that cannot be written leaves nothing behind
             Assert.Equal("", await DatabaseOperation.AddDocumentToCollectionAutoId("Feedback", "just text"));
-            await DatabaseOperation.AddDocumentToCollectionCustomId("Feedback", "f1", "just text");
+            await Assert.ThrowsAnyAsync<Exception>(() => DatabaseOperation.AddDocumentToCollectionCustomId("Feedback", "f1", "just text"));
             Assert.Null(JObject.Parse(File.ReadAllText(serverFile))["Feedback"]?.First);
-            await Assert.ThrowsAnyAsync<Exception>(() => DatabaseManager.AddDocument("just text", "Feedback"));
             // reading a missing document gives null; a bad path is passed on
             Assert.Null(await DatabaseOperation.GetDocumentServer<Users>("Users", "nobody"));
             Assert.Null(await DatabaseOperation.GetDocumentCache<Users>("Users", "nobody"));

@@ -34,7 +34,7 @@ namespace Alnofen.Tests
             var second = phone.Run("answer Remind me later.", "tab Search", "type Searchbar 2", "search Searchbar",
                 "tap Lerato la Ntate le leholo", "tap favourite", "select Thelist 1", "tap BackBtnn", "tap BackBtnn",
                 "tap BackBtnn", "tab Alnofen", "tab Favourites", "select Thelist 1", "select Thelist 1", "back", "back",
-                "swipe Thelist 1 Rename", "answer Evening?");
+                "swipe Thelist 1 Rename", "type Night", "answer Cancel", "swipe Thelist 1 Rename", "answer Evening?");
             var third = phone.Run("tab Favourites", "swipe Thelist 1 Delete", "tap AddGroupButton", "swipe Thelist 1 Delete", "answer yes");
 
             Assert.Contains("device: toast: Group created successfully", HostRun.After(first, "tap SaveBttn"));
@@ -46,6 +46,7 @@ namespace Alnofen.Tests
             Assert.Contains("Re a Go Boka Morena", group);
             Assert.Contains("page: Lerato la Ntate (HymnView)", HostRun.After(second, "select Thelist 1", 2));
             Assert.Contains("page: (FavouriteGroupView)", HostRun.After(second, "back"));
+            Assert.Contains("Sunday?\n          2 Hymns", HostRun.After(second, "answer Cancel"));
             Assert.Contains("Evening?\n          2 Hymns", HostRun.After(second, "answer Evening?"));
             Assert.Contains("Evening?\n          2 Hymns", HostRun.After(third, "tab Favourites"));
             Assert.Contains("dialog: Delete Evening??", HostRun.After(third, "swipe Thelist 1 Delete"));

@@ -103,6 +103,16 @@ namespace Alnofen.Tests
         }
 
         [Fact]
+        public void TheSheetStaysOpenExactlyWhileAVerseIsTicked()
+        {
+            var screen = new HostRun().Run("answer Keep Ads", "select Thelist 1", "tap Bokang", "back", "back",
+                "tap Bokang", "tap Bokang", "tap Re tla phela", "tap Select All", "tap Bokang");
+
+            Assert.DoesNotContain("sheet:", HostRun.After(screen, "tap Bokang", 2));
+            Assert.Contains("sheet:", HostRun.After(screen, "tap Bokang", -1));
+        }
+
+        [Fact]
         public void UnfavouritingAFavouriteHymnRemovesIt()
         {
             var phone = new HostRun();

@@ -53,7 +53,7 @@ namespace Alnofen
             {
                 if (Current is App app)
                 {
-                    AppActions.OnAppAction -= app.AppActions_OnAppAction;
+                    AppActions.OnAppAction -= AppActions_OnAppAction;
                     return;
                 }
             }

@@ -23,7 +23,7 @@ namespace Alnofen.Helper
                 Placeholder = placeholder
             });
 
-            return prompt.Text;
+            return prompt.Ok ? prompt.Text : "";
         }
 
         public static Task Alert(string title, string message, Page page, string Ok = "Ok")

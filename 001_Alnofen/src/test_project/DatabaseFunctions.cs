@@ -181,9 +181,9 @@ namespace Alnofen.Core.ServerDatabase
                var props = TheObject.GetType()
                          .GetProperties(BindingFlags.Public | BindingFlags.Instance)
                          .Where(prop => Attribute.IsDefined(prop, typeof(FirestorePropertyAttribute)))
-                         .ToDictionary(prop=> prop.Name,prop => prop.PropertyType!=typeof(List<string>) && prop.PropertyType!=typeof(Dictionary<string,long>) ? prop.GetValue ( TheObject  , null) : JsonSerialize.Serialize<object>(prop.GetValue ( TheObject  , null)).Cast<object>());
+                         .ToDictionary(prop=> prop.Name,prop => prop.PropertyType!=typeof(List<string>) && prop.PropertyType!=typeof(Dictionary<string,long>) ? prop.GetValue ( TheObject  , null) : JsonSerialize.Serialize<object>(prop.GetValue ( TheObject  , null)));
                 props["LatestTime"] = FieldValue.ServerTimestamp();
-                IDocumentReference result =  await CrossFirebaseFirestore.Current.GetCollection(CollectionName).AddDocumentAsync(TheObject);
+                IDocumentReference result =  await CrossFirebaseFirestore.Current.GetCollection(CollectionName).AddDocumentAsync(props);
 					
 				
 		        return result.Id;
@@ -195,7 +195,7 @@ namespace Alnofen.Core.ServerDatabase
 		  
 		}
 
-		public static async void AddDocumentWithCustomID<T>( T TheObject, string CollectionName, string CustomID)
+		public static async Task AddDocumentWithCustomID<T>( T TheObject, string CollectionName, string CustomID)
 		{	
 			try
 			{
@@ -204,13 +204,13 @@ namespace Alnofen.Core.ServerDatabase
                              .Where(prop => Attribute.IsDefined(prop, typeof(FirestorePropertyAttribute)))
                              .ToDictionary(prop=> (object)prop.Name,prop=> prop.GetValue ( TheObject  , null));
                  props["LatestTime"] = FieldValue.ServerTimestamp();
-                 await CrossFirebaseFirestore.Current.GetDocument(CollectionName + "/" + CustomID).UpdateDataAsync(props);
+                 await CrossFirebaseFirestore.Current.GetDocument(CollectionName + "/" + CustomID).SetDataAsync(props, SetOptions.Merge());
 				
 
 				
 			}
 			catch(Exception ex){
-                
+                throw;
 			}
 		  
 		}
@@ -224,13 +224,14 @@ namespace Alnofen.Core.ServerDatabase
                var props = TheObject.GetType()
                              .GetProperties(BindingFlags.Public | BindingFlags.Instance)
                              .Where(prop => Attribute.IsDefined(prop, typeof(FirestorePropertyAttribute)))
-                             .ToDictionary(prop=> (object)prop.Name,prop => prop.PropertyType!=typeof(List<string>) && prop.PropertyType!=typeof(Dictionary<string,long>) ? prop.GetValue ( TheObject  , null) : JsonSerialize.Serialize<object>(prop.GetValue ( TheObject  , null)).Cast<object>());
+                             .ToDictionary(prop=> (object)prop.Name,prop => prop.PropertyType!=typeof(List<string>) && prop.PropertyType!=typeof(Dictionary<string,long>) ? prop.GetValue ( TheObject  , null) : JsonSerialize.Serialize<object>(prop.GetValue ( TheObject  , null)));
                 props["LatestTime"] = FieldValue.ServerTimestamp();
                
                 await CrossFirebaseFirestore.Current.GetDocument(CollectionName + "/" + documentId).UpdateDataAsync(props);    
 				
 			} catch (Exception ex) {
 				string msg = ex.Message;
+				throw;
 			}
 		}
     }

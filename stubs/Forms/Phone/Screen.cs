@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and touch: after each command it lets the UI thread settle and prints what a user
 // would see (the page, its tabs, the visible elements in order, the open dialog, what the device was asked to do);
 // the commands (tap, type, search, toggle, select, swipe, scroll, tab, back, answer, notify, action, sleep, resume,
-// wait, quit) act on the Xamarin.Forms stand-in's elements through the same entry points a touch would use.
+// recreate, wait, quit) act on the Xamarin.Forms stand-in's elements through the same entry points a touch would use.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +18,8 @@ namespace Stubs.Phone
 {
     public static class Screen
     {
-        /// <summary>Set by the host: the activity's lifecycle and its back button.</summary>
-        public static Action Sleep, Resume, Back;
+        /// <summary>Set by the host: the activity's lifecycle (and its recreation) and its back button.</summary>
+        public static Action Sleep, Resume, Back, Recreate;
 
         static TextWriter output;
 
@@ -345,6 +345,12 @@ namespace Stubs.Phone
             var word = parts[0];
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
             var touches = new[] { "tap", "type", "search", "toggle", "select", "swipe", "scroll", "tab" };
+            if (word == "type" && Phone.CurrentDialog is Dialog prompt && prompt.IsPrompt)
+            {
+                // Typing goes into the open prompt; a button then sends or cancels it.
+                prompt.Text = rest;
+                return;
+            }
             if (Phone.CurrentDialog is Dialog open && touches.Contains(word))
             {
                 // A touch outside a dialog cancels it, as on Android; then the touch goes on.
@@ -377,6 +383,7 @@ namespace Stubs.Phone
                 case "back": Hook(Back, "back"); break;
                 case "sleep": Hook(Sleep, "sleep"); break;
                 case "resume": Hook(Resume, "resume"); break;
+                case "recreate": Hook(Recreate, "recreate"); break;
                 case "answer":
                     var dialog = Phone.CurrentDialog;
                     if (dialog == null)

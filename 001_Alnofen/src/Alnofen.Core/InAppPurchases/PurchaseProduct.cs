@@ -42,51 +42,58 @@ namespace Alnofen.Core.InAppPurchases
 
         public static async void CheckAllPendingTransations()
         {
-            var purchases = PendingTransactions;
-
-            if (purchases.Count == 0)
+            try
             {
-                return;
-            }
+                var purchases = PendingTransactions;
 
-            var billing = CrossInAppBilling.Current;
-            var connected = await billing.ConnectAsync();
-
-            if (!connected)
-            {
-                return;
-            }
-
-            var onlinePurchases = (List<InAppBillingPurchase>)await billing.GetPurchasesAsync(ItemType.InAppPurchase);
-            var onlinesubscribtions = (List<InAppBillingPurchase>)await billing.GetPurchasesAsync(ItemType.Subscription);
-            var purchasesToRemove = new List<InAppBillingPurchase>();
-
-            foreach (var purchase in purchases)
-            {
-                foreach (var i in onlinePurchases)
+                if (purchases.Count == 0)
                 {
-                    if (i.Id == purchase.Id && i.State == PurchaseState.Purchased)
+                    return;
+                }
+
+                var billing = CrossInAppBilling.Current;
+                var connected = await billing.ConnectAsync();
+
+                if (!connected)
+                {
+                    return;
+                }
+
+                var onlinePurchases = (List<InAppBillingPurchase>)await billing.GetPurchasesAsync(ItemType.InAppPurchase);
+                var onlinesubscribtions = (List<InAppBillingPurchase>)await billing.GetPurchasesAsync(ItemType.Subscription);
+                var purchasesToRemove = new List<InAppBillingPurchase>();
+
+                foreach (var purchase in purchases)
+                {
+                    foreach (var i in onlinePurchases)
                     {
-                        await billing.AcknowledgePurchaseAsync(i.PurchaseToken);
-                        purchasesToRemove.Add(purchase);
+                        if (i.Id == purchase.Id && i.State == PurchaseState.Purchased)
+                        {
+                            await billing.AcknowledgePurchaseAsync(i.PurchaseToken);
+                            purchasesToRemove.Add(purchase);
+                        }
+                    }
+                    foreach (var o in onlinesubscribtions)
+                    {
+                        if (o.Id == purchase.Id && o.State == PurchaseState.Purchased)
+                        {
+                            await billing.AcknowledgePurchaseAsync(o.PurchaseToken);
+                            purchasesToRemove.Add(purchase);
+                        }
                     }
                 }
-                foreach (var o in onlinesubscribtions)
+
+                foreach (var i in purchasesToRemove)
                 {
-                    if (o.Id == purchase.Id && o.State == PurchaseState.Purchased)
-                    {
-                        await billing.AcknowledgePurchaseAsync(o.PurchaseToken);
-                        purchasesToRemove.Add(purchase);
-                    }
+                    purchases.Remove(i);
                 }
-            }
 
-            foreach (var i in purchasesToRemove)
+                PendingTransactions = purchases;
+            }
+            catch (Exception ex)
             {
-                purchases.Remove(i);
+                Debug.Print(ex.Message);
             }
-
-            PendingTransactions = purchases;
         }
 
         public static async Task<PurchaseState> Purchase(string productId, Page page)

@@ -101,11 +101,11 @@ namespace Alnofen.Models
 
                     List<string> lhs_keys = lhs.SearchNums.Keys.ToList();
                     for (int i = 0; i < lhs_keys.Count; i++)
-                        if (rhs.SearchNums.ContainsKey(lhs_keys[i]) && (rhs.SearchNums[lhs_keys[i]] != lhs.SearchNums[lhs_keys[i]])) return false;
+                        if (!rhs.SearchNums.ContainsKey(lhs_keys[i]) || (rhs.SearchNums[lhs_keys[i]] != lhs.SearchNums[lhs_keys[i]])) return false;
 
                     List<string> lhs_keys2 = lhs.ViewNums.Keys.ToList();
                     for (int i = 0; i < lhs_keys2.Count; i++)
-                        if (rhs.ViewNums.ContainsKey(lhs_keys2[i]) && (rhs.ViewNums[lhs_keys2[i]] != lhs.ViewNums[lhs_keys2[i]])) return false;
+                        if (!rhs.ViewNums.ContainsKey(lhs_keys2[i]) || (rhs.ViewNums[lhs_keys2[i]] != lhs.ViewNums[lhs_keys2[i]])) return false;
                 }
                 else
                     return false;

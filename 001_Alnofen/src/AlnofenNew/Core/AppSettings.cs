@@ -298,8 +298,7 @@ namespace Alnofen.Core.LocalData
             {
                 if (Preferences.ContainsKey("NewAppUpdate"))
                 {
-                   JsonSerialize.Deserialize<bool>(Preferences.Get("NewAppUpdate", ""));
-                    return true; 
+                   return JsonSerialize.Deserialize<bool>(Preferences.Get("NewAppUpdate", ""));
                 }
                 return true;
             }

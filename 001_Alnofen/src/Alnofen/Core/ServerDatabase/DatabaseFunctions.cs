@@ -39,6 +39,7 @@ namespace Alnofen.Core.ServerDatabase
             catch (Exception ex)
             {
                 string msg = ex.Message;
+                throw;
             }
         }
 
@@ -103,6 +104,7 @@ namespace Alnofen.Core.ServerDatabase
             catch (Exception ex)
             {
                 string msg = ex.Message;
+                throw;
             }
         }
 
@@ -128,6 +130,7 @@ namespace Alnofen.Core.ServerDatabase
             catch (Exception ex)
             {
                 string msg = ex.Message;
+                throw;
             }
 
         }
@@ -316,6 +319,7 @@ namespace Alnofen.Core.ServerDatabase
             {
                 IQuerySnapshot<T> usr = await con
                 .GetCollection(CollectionName)
+                .LimitedTo(limit)
                 .GetDocumentsAsync<T>(Source.Server);
 
                 return usr.Documents.Select(data=>data.Data).ToList();

@@ -478,6 +478,7 @@ namespace Alnofen.Views.PageViews
                     isfave = true;
                 }
 
+                if (isfave)
                 try
                 {
                     var serializedSession = await Xamarin.Essentials.SecureStorage.GetAsync("session").TimeoutAfter(0x2710);

@@ -317,6 +317,7 @@ namespace Alnofen.Views.PageViews
             foreach (var item in itemsource)
                 if (!item.Checked)
                     item.Checked = true;
+            SelectCount = itemsource.Count;
             SheetController.IsOpen = false;
             SelectAllLabel = "Deselect All";
             SheetController.IsOpen = true;
@@ -328,6 +329,7 @@ namespace Alnofen.Views.PageViews
             foreach (var item in itemsource)
                 if (item.Checked)
                     item.Checked = false;
+            SelectCount = 0;
             SheetController.IsOpen = false;
             SelectAllLabel = "Select All";
         }
@@ -366,6 +368,7 @@ namespace Alnofen.Views.PageViews
             else
             {
                 SelectOn = false;
+                SelectCount = 0;
                 UpdateSongView();
             }
         }
