@@ -37,8 +37,7 @@ namespace Alnofen.Host
             // MainActivity again in the same process, so what the first one left in memory stays there.
             Screen.Recreate = () =>
             {
-                android.CallActivityOnPause(activity);
-                android.CallActivityOnStop(activity);
+                Screen.Sleep();
                 launch();
             };
             // What the app writes to the console goes to the phone's log (standard error), not onto its screen.

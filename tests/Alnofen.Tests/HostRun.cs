@@ -32,8 +32,8 @@ namespace Alnofen.Tests
             return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
         }
 
-        /// <summary>Runs the host in this process: the test's own calls to the stand-ins reach the app, and an app
-        /// started here before stays in memory, as when Android starts the activity again.</summary>
+        /// <summary>Runs the host in this process, as Run does, so that the test's own calls to the stand-ins (a
+        /// purchase the store holds) reach the app.</summary>
         public string RunHere(params string[] commands)
         {
             Environment.SetEnvironmentVariable("ALNOFEN_DEVICE_DIR", DeviceFolder);
