@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace Alnofen.Views.PageViews
 {
-    // The elements that InitializeComponent (HymnView.xaml.cs) builds, as the generated partial would declare them.
+    // The elements that InitializeComponent (HymnView.InitializeComponent.cs) builds, as the generated partial would declare them.
     public partial class HymnView
     {
         private ImageButton BackBtnn;
