@@ -59,19 +59,19 @@ namespace Alnofen.Core.Favourite
         }
         static List<Hymn> ExtractSongs(List<string> description)
         {
-            List<Hymn> tempamaneng = new List<Hymn>();
+            List<Hymn> hymns = new List<Hymn>();
             foreach(string _string in description)
             {
                 if (_string.Contains("-"))
                 {
-                    tempamaneng.AddRange(GetHymns(_string));
+                    hymns.AddRange(GetHymns(_string));
                 }
                 else
                 {
-                    tempamaneng.Add(GetHymn(_string));
+                    hymns.Add(GetHymn(_string));
                 }
             }
-            return tempamaneng;
+            return hymns;
         }
         public static List<FaveGroup> GetSystemGroups()
         {

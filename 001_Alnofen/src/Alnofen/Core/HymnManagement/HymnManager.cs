@@ -133,9 +133,9 @@ namespace Alnofen.Core.HymnManagement
             ClearSearch();
             ClearViews();
 
-            foreach (var sha in HymnIds.Keys)
+            foreach (var HymnId in HymnIds.Keys)
             {
-                 await DatabaseOperation.WriteIncreament(HymnsServerCollectionName, sha, HymnIds[sha]);
+                 await DatabaseOperation.WriteIncreament(HymnsServerCollectionName, HymnId, HymnIds[HymnId]);
             }
         }
 

@@ -11,14 +11,14 @@ namespace Alnofen.Core.HymnPack
         /// <summary>
         /// Used when opening from the list view
         /// </summary>
-        public Song(string element, string _searchPhrase)
+        public Song(string identifier, string _searchPhrase)
         {
             this.Author = "";
             this.Identifier = "";
             this.Title = "";
             if (DataProxy.GetHymnList().Count > 0)
             {
-                BuildSong(element, _searchPhrase);
+                BuildSong(identifier, _searchPhrase);
             }
 
         }
@@ -89,9 +89,9 @@ namespace Alnofen.Core.HymnPack
 
                 if (PhraseToSearch != "")
                 {
-                    foreach (word work in lin.getWords())
+                    foreach (word item in lin.getWords())
                     {
-                        PhraseFormatted += work.getWord() + " ";
+                        PhraseFormatted += item.getWord() + " ";
                     }
                 }
 
@@ -101,17 +101,17 @@ namespace Alnofen.Core.HymnPack
                     VerseList[i].Highlightcolor = ((Color)Application.Current.Resources["MyForegroundColor"]).ToHex();
 
                     line lin2 = new line(Regex.Replace(VerseList[i].Paragraph, @"\t|/n|/r", ""));
-                    string HF = "";
-                    foreach (word work in lin2.getWords())
+                    string VerseFormatted = "";
+                    foreach (word item in lin2.getWords())
                     {
-                        HF += work.getWord() + " ";
+                        VerseFormatted += item.getWord() + " ";
                     }
 
-                    HF = HF.Replace("  ", " ");
+                    VerseFormatted = VerseFormatted.Replace("  ", " ");
 
                     PhraseFormatted = PhraseFormatted.Replace("  ", " ");
 
-                    if (PhraseFormatted != "" && HF.Contains(PhraseFormatted))
+                    if (PhraseFormatted != "" && VerseFormatted.Contains(PhraseFormatted))
                     {
                         VerseList[i].Highlightcolor = (string)Application.Current.Resources["HighlightColor"];
                     }

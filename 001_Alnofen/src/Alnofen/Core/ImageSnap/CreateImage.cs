@@ -84,7 +84,7 @@ namespace Alnofen.Core.ImageSnap
             Debug.Print($"Inside Image create");
             float headertextsize = fontsize;
 
-            float titletextsize = headertextsize * (float)1.25;
+            float titletextsize = headertextsize * 1.25f;
             float handlesize = headertextsize / 2;
 
             // Setup our paint stucture for text size, font, etc
@@ -99,15 +99,15 @@ namespace Alnofen.Core.ImageSnap
 
             if (FontFamilyName == "cursive")
             {
-                TextPaint.TextSize = (float)1.5 * TextPaint.TextSize;
-                TitlePaint.TextSize = (float)1.5 * TitlePaint.TextSize;
-                HandlePaint.TextSize = (float)1.5 * HandlePaint.TextSize;
+                TextPaint.TextSize = 1.5f * TextPaint.TextSize;
+                TitlePaint.TextSize = 1.5f * TitlePaint.TextSize;
+                HandlePaint.TextSize = 1.5f * HandlePaint.TextSize;
             }
             else if (FontFamilyName == "casual")
             {
-                TextPaint.TextSize = (float)1.2 * TextPaint.TextSize;
-                TitlePaint.TextSize = (float)1.2 * TitlePaint.TextSize;
-                HandlePaint.TextSize = (float)1.2 * HandlePaint.TextSize;
+                TextPaint.TextSize = 1.2f * TextPaint.TextSize;
+                TitlePaint.TextSize = 1.2f * TitlePaint.TextSize;
+                HandlePaint.TextSize = 1.2f * HandlePaint.TextSize;
             }
 
 
@@ -132,7 +132,7 @@ namespace Alnofen.Core.ImageSnap
 
             string TitleText = MyTitle;
             line line1 = new line(TitleText);
-            float txt = TitlePaint.MeasureText(TitleText);
+            float titleWidth = TitlePaint.MeasureText(TitleText);
 
             Point TitleDims;
             if (ShowSlogan)
@@ -157,7 +157,7 @@ namespace Alnofen.Core.ImageSnap
                 HandleDims = GetTextDimensions(new string[] { }, HandlePaint.FontSpacing, HandlePaint.FontMetrics.AverageCharacterWidth);
             }
             float FinalH = TitleDims.y + HandleDims.y + TextPaint.FontSpacing + TextContentDims.y;
-            float FinalW = (float)Math.Max(TextContentDims.x, Math.Max(TitleDims.x, HandleDims.x));
+            float FinalW = Math.Max(TextContentDims.x, Math.Max(TitleDims.x, HandleDims.x));
 
 
             SKBitmap resizedBitmap = new SKBitmap();
@@ -168,12 +168,12 @@ namespace Alnofen.Core.ImageSnap
 
 
             // why fifty because text me muster be a little out of the image.
-            int butt = 50;
-            if (FinalW + butt > imagewidth)
+            int margin = 50;
+            if (FinalW + margin > imagewidth)
             {
                 var c = imageheight / imagewidth;
                
-                imagewidth = FinalW + butt;
+                imagewidth = FinalW + margin;
 
                 imageheight = c * imagewidth;
 
@@ -181,15 +181,15 @@ namespace Alnofen.Core.ImageSnap
                 resizedBitmap = resizedBitmap.Resize(imageInfo, SKFilterQuality.High);
             }
 
-            double sixp = 0.2 * (double)imageheight;
+            double verticalMargin = 0.2 * imageheight;
             
-            if (FinalH +sixp> (float)imageheight)
+            if (FinalH +verticalMargin> (float)imageheight)
             {
 
 
                
                 var a = imagewidth / imageheight;
-                imageheight = FinalH + sixp;
+                imageheight = FinalH + verticalMargin;
                 imagewidth = a * imageheight ;
               
                 var imageInfo = new SKSizeI((int)imagewidth, (int)imageheight);
@@ -205,7 +205,7 @@ namespace Alnofen.Core.ImageSnap
 
             canvas.DrawBitmap(resizedBitmap, 0, 0);
             canvas.ResetMatrix();
-            float TextX = ((float)imagewidth / 2 - (txt - 120) / 2);
+            float TextX = ((float)imagewidth / 2 - (titleWidth - 120) / 2);
             float TextY = (float)(imageheight / 2 - FinalH / 2);
 
             var assembly = GetType().GetTypeInfo().Assembly;
@@ -228,14 +228,13 @@ namespace Alnofen.Core.ImageSnap
 
             foreach (var textLine in TextLines)
             {
-                string templin = textLine;
-                templin = templin.Trim();
+                string templin = textLine.Trim();
 
                 line line2 = new line(templin);
              
 
-                float inn = TextPaint.MeasureText(templin);
-                TextX = (float)imagewidth / 2 - inn / 2;
+                float lineWidth = TextPaint.MeasureText(templin);
+                TextX = (float)imagewidth / 2 - lineWidth / 2;
 
                 canvas.DrawText(templin, TextX, TextY, TextPaint);
                 TextY += TextPaint.FontSpacing;
@@ -246,8 +245,8 @@ namespace Alnofen.Core.ImageSnap
             TextY += headertextsize;
             //Type the day in the lower right corner
             var CurrentDay = DateTime.Now.ToString("d MMM yyy");
-            float inn1 = (float)HandlePaint.MeasureText(CurrentDay);
-            float dateX = (float)imagewidth - inn1;
+            float dateWidth = HandlePaint.MeasureText(CurrentDay);
+            float dateX = (float)imagewidth - dateWidth;
 
             
             canvas.DrawText(DateTime.Now.ToString("d MMM yyy"), dateX - 10, (Convert.ToSingle(imageheight) - headertextsize), HandlePaint);

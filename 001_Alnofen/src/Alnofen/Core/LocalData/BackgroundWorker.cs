@@ -42,7 +42,7 @@ namespace Alnofen.Core.LocalData
             Debug.Print("Starting a new run: Getting ids " + DateTime.Now.ToString("H:m:s:fff"));
             var allIds = AppSettings.UsersSnapshot.Take(DownloadItemsCount).ToList();
             Debug.Print("Got ids: Starting download of users... " + DateTime.Now.ToString("H:m:s:fff"));
-            var allusers = await Task.FromResult(await DatabaseOperation.GetDocumentsWithIdsServer<Models.Users>("Users", allIds));
+            var allusers = await DatabaseOperation.GetDocumentsWithIdsServer<Models.Users>("Users", allIds);
             Debug.Print("Download complete: migrating... " + DateTime.Now.ToString("H:m:s:fff"));
             await Task.Run(() =>
             {

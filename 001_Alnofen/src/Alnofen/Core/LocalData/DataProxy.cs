@@ -164,20 +164,20 @@ namespace Alnofen.Core.LocalData
 
         public static Hymn GetHymnWithIdentifier(string SongNumber)
         {
-            var hymn = Hymns.FindIndex(i => i.Identifier == SongNumber);
-            if (hymn != -1)
+            var index = Hymns.FindIndex(i => i.Identifier == SongNumber);
+            if (index != -1)
             {
-                return Hymns[hymn];
+                return Hymns[index];
             }
             return Hymns[0];
         }
 
         public static Hymn GetHymnWithNumber(int number)
         {
-            var hymn = Hymns.FindIndex(i => i.Number == number);
-            if (hymn != -1)
+            var index = Hymns.FindIndex(i => i.Number == number);
+            if (index != -1)
             {
-                return Hymns[hymn];
+                return Hymns[index];
             }
             return Hymns[0];
         }

@@ -104,8 +104,7 @@ namespace Alnofen.Core.LocalData
                      LogoImage =  ImageSnap.LogoImages.WhiteLogo.Value
                 }
             };
-            Images by = new Images();
-            var items = await by.LoadImages(models);
+            var items = await new Images().LoadImages(models);
             for (int i = 0; i < items.Count; i++)
             {
                 InspirationModel item = new InspirationModel();
@@ -246,11 +245,11 @@ namespace Alnofen.Core.LocalData
                     DailyHymn hymn = new DailyHymn();
                     var values = item.Split('_');
                     hymn.Identifier = values[0];
-                    var hymnId = allHymns.FindIndex((x) => x.Identifier == hymn.Identifier);
-                    if (hymnId != -1)
+                    var hymnIndex = allHymns.FindIndex((x) => x.Identifier == hymn.Identifier);
+                    if (hymnIndex != -1)
                     {
                         hymn.VerseNumber = Convert.ToInt32(values[1]);
-                        hymn.HymnVerse = allHymns[hymnId].Verses[Convert.ToInt32(values[1])];
+                        hymn.HymnVerse = allHymns[hymnIndex].Verses[Convert.ToInt32(values[1])];
                         hymn.Date = Convert.ToDateTime(values[2]);
                         OurDailyVerses.Add(hymn);
                     }
@@ -264,9 +263,9 @@ namespace Alnofen.Core.LocalData
 
         public static DailyHymn GetTodaysHymn()
         {
-            var id = OurDailyVerses.FindIndex((p) => p.Date == DateTime.Now.Date);
-            if (id != -1)
-                return OurDailyVerses[id];
+            var index = OurDailyVerses.FindIndex((p) => p.Date == DateTime.Now.Date);
+            if (index != -1)
+                return OurDailyVerses[index];
             return new DailyHymn()
             {
                 Date = DateTime.Now.Date,

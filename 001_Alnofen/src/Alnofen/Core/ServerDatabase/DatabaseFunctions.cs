@@ -277,9 +277,9 @@ namespace Alnofen.Core.ServerDatabase
             {
                 try
                 {
-                    var usr = await Task.FromResult(await con
+                    var usr = await con
                                   .GetDocument(CollectionName + "/" + id)
-                                  .GetDocumentSnapshotAsync<T>(Source.Server));
+                                  .GetDocumentSnapshotAsync<T>(Source.Server);
                     snapshots.Add(usr);
                 }
                 catch{
@@ -287,7 +287,7 @@ namespace Alnofen.Core.ServerDatabase
                 }
             }
             
-            return await Task.FromResult(GetElements(snapshots));
+            return GetElements(snapshots);
         }
 
         private static List<T> GetElements<T>(List<IDocumentSnapshot<T>> docs)

@@ -32,14 +32,14 @@ namespace Alnofen.Core.UserAnalytics
         /// Value -> number of views
         /// Also invokes event to inform that viewstatistics have been computed
         /// </summary>
-        /// <param name="users"></param>
-        public static void OrganiseMostViewedHymns(List<Hymn> users)
+        /// <param name="hymns"></param>
+        public static void OrganiseMostViewedHymns(List<Hymn> hymns)
         {
-            if (users == null)
+            if (hymns == null)
             {
                 return;
             }
-            if (users.Count == 0)
+            if (hymns.Count == 0)
             {
                 return;
             }
@@ -50,7 +50,7 @@ namespace Alnofen.Core.UserAnalytics
             MostViewList.Clear();
 
             //Hymns sorted by number of views
-            MostViewList = users.OrderByDescending(x => x.Views).ToList();
+            MostViewList = hymns.OrderByDescending(x => x.Views).ToList();
 
             //Hymns sorted by number of views and collecting the identifiers in a dictionary
             MostView = new Dictionary<string, long>();

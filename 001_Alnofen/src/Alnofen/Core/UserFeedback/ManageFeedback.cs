@@ -18,7 +18,7 @@ namespace Alnofen.Core.UserFeedback
         private static async Task<List<string>> GetFeedbackTypes()
         {
             var msgids = await ServerDatabase.DatabaseOperation.GetDocumentServer<MessateTypeId>("Feedback", "messagetypeid");
-            return msgids.MessageTypes.Cast<string>().ToList();
+            return msgids.MessageTypes.ToList();
         }
 
         public static async Task<bool> SendFeedback(Feedback feedbackmessage)

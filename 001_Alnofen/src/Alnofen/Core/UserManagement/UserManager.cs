@@ -158,18 +158,18 @@ namespace Alnofen.Core.UserManagement
 
         public static void AddSearchcount(string id)
         {
-            long views = 0;
+            long searches = 0;
             //searches for this particular hymn
-            if (MainUser.SearchNums.TryGetValue(id, out views))
+            if (MainUser.SearchNums.TryGetValue(id, out searches))
             {
-                views++;
-                MainUser.SearchNums[id] = views;
+                searches++;
+                MainUser.SearchNums[id] = searches;
             }
             else
             {
                 Console.WriteLine("Key = " + id + " is not found.");
-                views++;
-                MainUser.SearchNums.Add(id, views);
+                searches++;
+                MainUser.SearchNums.Add(id, searches);
             }
 
             HymnManager.RecordSearch(id);
