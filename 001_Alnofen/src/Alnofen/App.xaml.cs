@@ -16,7 +16,6 @@ using Device = Xamarin.Forms.Device;
 
 namespace Alnofen
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
     {
         public static event EventHandler AppDataLoaded;

@@ -1,4 +1,4 @@
-// Stands in for the XAML-side types of Xamarin.Forms (Xamarin.Forms.Xaml: XamlCompilation, XamlFilePath,
+// Stands in for the XAML-side types of Xamarin.Forms (Xamarin.Forms.Xaml: XamlCompilation,
 // IMarkupExtension, XamlParseException; Xamarin.Forms: OnPlatform<T>, On) as the app's code and XAML use them.
 using System;
 using System.Collections.Generic;
@@ -21,17 +21,6 @@ namespace Xamarin.Forms.Xaml
         }
 
         public XamlCompilationOptions XamlCompilationOptions { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
-    public sealed class XamlFilePathAttribute : Attribute
-    {
-        public XamlFilePathAttribute(string filePath = "")
-        {
-            FilePath = filePath;
-        }
-
-        public string FilePath { get; }
     }
 
     public interface IMarkupExtension

@@ -16,8 +16,7 @@ namespace Alnofen.Controls
             {
                 return null;
             }
-            var namespces = ImageSource.FromResource(Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            return namespces;
+            return ImageSource.FromResource(Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
     }
 }

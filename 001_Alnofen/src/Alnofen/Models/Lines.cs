@@ -9,7 +9,7 @@ namespace Alnofen.Models
     /// </summary>
     public class line
     {
-        //// initial string
+        // initial string
         string _line;
         /// <summary>
         /// number of the line

@@ -11,7 +11,7 @@ namespace Alnofen.Models
         /// initial strings
         /// </summary>
         string _word;
-        //// digits found in the word
+        // digits found in the word
         string num = "";
 
         /// <summary>
@@ -145,8 +145,7 @@ namespace Alnofen.Models
             {
                 if (char.IsPunctuation(es))
                 {
-                    string rem = es.ToString();
-                    _word = _word.Replace(rem, string.Empty);
+                    _word = _word.Replace(es.ToString(), string.Empty);
                 }
             }
         }

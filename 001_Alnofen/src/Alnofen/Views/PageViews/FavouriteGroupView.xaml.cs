@@ -148,8 +148,8 @@ namespace Alnofen.Views.PageViews
                     Search = "",
                     Versenum = -1
                 };
-                string items = JsonSerialize.Serialize(item);
-                await AppShell.Goto(ShellRoutes.HymnViewlink, items, nameof(SerializedSession));
+                string serializedItem = JsonSerialize.Serialize(item);
+                await AppShell.Goto(ShellRoutes.HymnViewlink, serializedItem, nameof(SerializedSession));
             }
         }
 

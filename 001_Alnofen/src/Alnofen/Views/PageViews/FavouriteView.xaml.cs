@@ -46,11 +46,10 @@ namespace Alnofen.Views.PageViews
         {
             if (e.SelectedItem != null)
             {
-                var x = e.SelectedItem as FaveGroup;
+                var group = e.SelectedItem as FaveGroup;
                 Thelist.SelectedItem = null;
-                string gname = x.GroupName;
 
-                await AppShell.Goto(ShellRoutes.FavGroupViewlink, gname, "SerializedSession");
+                await AppShell.Goto(ShellRoutes.FavGroupViewlink, group.GroupName, "SerializedSession");
             }
         }
 

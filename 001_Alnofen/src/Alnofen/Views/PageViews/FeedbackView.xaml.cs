@@ -146,7 +146,7 @@ namespace Alnofen.Views.PageViews
             {
                 feedback.AppName = "Alnofen Tsa Sione";
                 feedback.AppVersion =    DeviceUtility.AppVersion;
-                feedback.DeviceInfo = DeviceInfo.Manufacturer + " " + DeviceInfo.Model.ToString() + " " + DeviceInfo.Platform.ToString();
+                feedback.DeviceInfo = DeviceInfo.Manufacturer + " " + DeviceInfo.Model + " " + DeviceInfo.Platform.ToString();
                 if (await ManageFeedback.SendFeedback(feedback))
                 {
                     UserDiologs.ToastNotification("Message Sent Successfully", new TimeSpan(0, 0, 0, 3));

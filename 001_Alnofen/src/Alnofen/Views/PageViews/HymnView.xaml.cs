@@ -179,11 +179,11 @@ namespace Alnofen.Views.PageViews
                 Debug.Print($"Title not equal. Page Title = {Title} and song title  = {pina.Title}");
                 Title = pina.Title;
             }
-            if (CurrentIdentifier != "1")
+            if (CurrentIdentifier != Common.FirstSongNum)
                 ButtonEnable(LeftButtn);
             else
                 ButtonDisable(LeftButtn);
-            if (CurrentIdentifier != "450")
+            if (CurrentIdentifier != Common.lastSongNum)
                 ButtonEnable(RightButton);
             else
                 ButtonDisable(RightButton);
@@ -192,18 +192,18 @@ namespace Alnofen.Views.PageViews
             else
                 UnfavouringHymn();
             var Likes = UserManager.GetLoveCount(pina.Identifier);
-            var count1 = (long)Likes.Value;
+            var likeCount = (long)Likes.Value;
             if (UserManager.MainUser.Likes.Contains(pina.Identifier))
             {
                 LoveHymn();
-                if (count1 > 0)
+                if (likeCount > 0)
                     LoveLabel.Text = Likes.Key.ToString();
                 else LoveLabel.Text = "1";
             }
             else
             {
                 UnloveHymn();
-                if (count1 > 0)
+                if (likeCount > 0)
                     LoveLabel.Text = Likes.Key.ToString();
                 else LoveLabel.Text = "Love";
             }
@@ -245,11 +245,11 @@ namespace Alnofen.Views.PageViews
                 Debug.Print($"Title not equal. Page Title = {Title} and song title  = {pina.Title}");
                 Title = pina.Title;
             }
-            if (CurrentIdentifier != "1")
+            if (CurrentIdentifier != Common.FirstSongNum)
                 ButtonEnable(LeftButtn);
             else
                 ButtonDisable(LeftButtn);
-            if (CurrentIdentifier != "450")
+            if (CurrentIdentifier != Common.lastSongNum)
                 ButtonEnable(RightButton);
             else
                 ButtonDisable(RightButton);
@@ -259,18 +259,18 @@ namespace Alnofen.Views.PageViews
                 UnfavouringHymn();
 
             var Likes = UserManager.GetLoveCount(pina.Identifier);
-            var count1 = (long)Likes.Value;
+            var likeCount = (long)Likes.Value;
             if (UserManager.MainUser.Likes.Contains(pina.Identifier))
             {
                 LoveHymn();
-                if (count1 > 0)
+                if (likeCount > 0)
                     LoveLabel.Text = Likes.Key.ToString();
                 else LoveLabel.Text = "1";
             }
             else
             {
                 UnloveHymn();
-                if (count1 > 0)
+                if (likeCount > 0)
                     LoveLabel.Text = Likes.Key.ToString();
                 else LoveLabel.Text = "Love";
             }
@@ -472,7 +472,7 @@ namespace Alnofen.Views.PageViews
             }
         }
 
-        private void FacebookShare_Tapped(object sender, EventArgs e)
+        private void SelectAll_Tapped(object sender, EventArgs e)
         {
             if (IsAllItemsSelected())
             {
@@ -682,7 +682,7 @@ namespace Alnofen.Views.PageViews
         private async void Art1_Clicked(object sender, EventArgs e)
         {
             GoingToImageEditor = true;
-            var dummy = new ImageModel
+            var imageModel = new ImageModel
             {
                 BackgroundImage = backgroundImages.Artboard1.Value,
                 LogoImage = LogoImages.WhiteLogo.Value,
@@ -691,14 +691,13 @@ namespace Alnofen.Views.PageViews
                 Title = $"Sefela {songNum.Text}",
                 Paragraph = SelectedVerses
             };
-            var serialized = JsonSerialize.Serialize(dummy);
-            await AppShell.Goto(ShellRoutes.ImageViewlink, serialized, "SerializedSession");
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), "SerializedSession");
         }
 
         private async void Art2_Clicked(object sender, EventArgs e)
         {
             GoingToImageEditor = true;
-            var dummy = new ImageModel
+            var imageModel = new ImageModel
             {
                 BackgroundImage = backgroundImages.Artboard2.Value,
                 LogoImage = LogoImages.BlackLogo.Value,
@@ -707,14 +706,13 @@ namespace Alnofen.Views.PageViews
                 Title = $"Sefela {songNum.Text}",
                 Paragraph = SelectedVerses
             };
-            var serialized = JsonSerialize.Serialize(dummy);
-            await AppShell.Goto(ShellRoutes.ImageViewlink, serialized, "SerializedSession");
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), "SerializedSession");
         }
 
         private async void Art3_Clicked(object sender, EventArgs e)
         {
             GoingToImageEditor = true;
-            var dummy = new ImageModel
+            var imageModel = new ImageModel
             {
                 BackgroundImage = backgroundImages.Artboard3.Value,
                 LogoImage = LogoImages.BlackLogo.Value,
@@ -723,8 +721,7 @@ namespace Alnofen.Views.PageViews
                 Title = $"Sefela {songNum.Text}",
                 Paragraph = SelectedVerses
             };
-            var serialized = JsonSerialize.Serialize(dummy);
-            await AppShell.Goto(ShellRoutes.ImageViewlink, serialized, "SerializedSession");
+            await AppShell.Goto(ShellRoutes.ImageViewlink, JsonSerialize.Serialize(imageModel), "SerializedSession");
         }
     }
 }

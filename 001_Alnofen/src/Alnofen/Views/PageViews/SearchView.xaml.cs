@@ -18,7 +18,7 @@ namespace Alnofen.Views.PageViews {
         private SearchEngine searchEngine = new SearchEngine();
         private bool isTitleSearch = true;
 
-        private List<char> vs = new List<char>() { '<', '>', '=', '{', '}', 's', 't', 'r', 'o', 'n', 'g', 'y', 'l', 'c', 'r', ':', 'e', 'd' };
+        private List<char> highlightMarkupChars = new List<char>() { '<', '>', '=', '{', '}', 's', 't', 'r', 'o', 'n', 'g', 'y', 'l', 'c', 'r', ':', 'e', 'd' };
         private String htlmcommand = "<strong style=\"color:red\">{}</strong>";
 
         public SearchView() {
@@ -54,8 +54,7 @@ namespace Alnofen.Views.PageViews {
             // Update Most Searched list
             if ( AllStatistics.MostSearchedDataLoaded == true ) {
                 MostSeachedView.ItemsSource = null;
-                var MList = AllStatistics.MostSearchedList;
-                MostSeachedView.ItemsSource = MList.Take(7).ToList();
+                MostSeachedView.ItemsSource = AllStatistics.MostSearchedList.Take(7).ToList();
             } else {
                 MostSeachedView.IsVisible = false;
             }
@@ -65,8 +64,7 @@ namespace Alnofen.Views.PageViews {
 
         private string ColorWord( string word ) {
             if ( word.Length == 1 ) {
-                char charword = word[0];
-                if ( vs.Contains(charword) ) {
+                if ( highlightMarkupChars.Contains(word[0]) ) {
                     return word;
                 }
             } else if ( htlmcommand.Contains(word) ) {
@@ -108,8 +106,7 @@ namespace Alnofen.Views.PageViews {
             for ( int i = 0; i < list.Count; i++ ) {
                 line words = new line(Searchbar.Text);
                 foreach ( var item in words.getWords() ) {
-                    String setvalue = list[i].Search.Replace(item.getWord(), ColorWord(item.getWord()));
-                    list[i].Search = setvalue;
+                    list[i].Search = list[i].Search.Replace(item.getWord(), ColorWord(item.getWord()));
                 }
             }
 
@@ -142,8 +139,7 @@ namespace Alnofen.Views.PageViews {
             // if it contains a identifier number then go to the respective hymn
             if ( linenumber.ContainsNumber() ) {
                 // Update search count with identifier
-                string IDS = linenumber.GetIdentifier();
-                SongItem Selecteditem = new SongItem() { Search = "", Identifier = IDS };
+                SongItem Selecteditem = new SongItem() { Search = "", Identifier = linenumber.GetIdentifier() };
                 UserManager.AddSearchcount(Selecteditem.Identifier);
                 MyAnalytics.TrackEvent("Searching");
                 var serializedItem = JsonSerialize.Serialize(Selecteditem);
