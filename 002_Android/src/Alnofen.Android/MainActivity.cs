@@ -42,8 +42,6 @@ namespace Alnofen.Droid
             Library.Initialize();
             UserDialogs.Init(this);
 
-            var packageName = Android.App.Application.Context.PackageName;
-
             var listener = new InitializationListener();
             MobileAds.Initialize(this, listener);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);

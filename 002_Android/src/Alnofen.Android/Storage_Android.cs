@@ -21,13 +21,12 @@ namespace Alnofen.Droid
     {
         private string TempFolder = "Temp";
 
-        public string GetResourcePath(string resourceId)
+        public string GetResourcePath(string resourceName)
         {
             var pkgName = Android.App.Application.Context.PackageName;
-            var resourceID = Android.App.Application.Context.Resources.GetIdentifier(resourceId.ToLower(), "drawable", pkgName);
+            var resourceID = Android.App.Application.Context.Resources.GetIdentifier(resourceName.ToLower(), "drawable", pkgName);
             var resourceUri = Android.Net.Uri.Parse("android.resource://" + Android.App.Application.Context.PackageName + "/" + resourceID);
-            var pathUri = resourceUri.ToString();
-            return pathUri;
+            return resourceUri.ToString();
         }
 
         static int getResId(string resName, Java.Lang.Class c)
@@ -47,8 +46,7 @@ namespace Alnofen.Droid
         public string PrivateInternalFilePath(string FileName)
         {
             string InternalDocsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            string finalLocation = System.IO.Path.Combine(InternalDocsPath, FileName);
-            return finalLocation;
+            return System.IO.Path.Combine(InternalDocsPath, FileName);
         }
 
         public void DeleteAllFilesInTemp()

@@ -180,9 +180,7 @@ namespace CrossApp.Droid.Ads.Banner
 
         private Android.Gms.Ads.AdView CreateNativeAdControl()
         {
-            string AdId = "";
-
-            AdId = Element.AdUnitId;
+            string AdId = Element.AdUnitId;
 
             BannerListener BannerListener = new BannerListener();
             BannerListener.AdFailedLoad += BannerListener_AdFailedLoad;
@@ -195,8 +193,7 @@ namespace CrossApp.Droid.Ads.Banner
             adView = new Android.Gms.Ads.AdView(Context) { AdSize = adSize, AdUnitId = AdId, AdListener = BannerListener };
             adView.SetLayerType(Android.Views.LayerType.Software, null);
 
-            AdRequest.Builder ar = new AdRequest.Builder();
-            adView.LoadAd(ar.Build());
+            adView.LoadAd(new AdRequest.Builder().Build());
 
             return adView;
         }
@@ -224,8 +221,7 @@ namespace CrossApp.Droid.Ads.Banner
         private void BannerListener_AdFailedLoad(object sender, EventArgs e)
         {
             var aderror = (LoadAdError)sender;
-            string rect = aderror.Message;
-            Debug.Print($"android ad has failed, message = {rect}");
+            Debug.Print($"android ad has failed, message = {aderror.Message}");
         }
 
         private void BannerListener_AdLoaded(object sender, EventArgs e)

@@ -164,9 +164,9 @@ namespace Alnofen.Droid.Ads.Interstitial
 
         public static void LaodInterstitial(Android.Content.Context context, string Adunit , AdRequest adRequest , AdLoadCallback Callback)
         {
-            var zzds = Android.Runtime.JNIEnv.GetObjectClass(((global::Java.Lang.Object)adRequest).Handle);
-            var method_get_agent_string = Android.Runtime.JNIEnv.GetMethodID(zzds, "zzds", "()Lcom/google/android/gms/internal/ads/zzzk;");
-            var nework_extras_bundle = global::Java.Lang.Object.GetObject<global::Java.Lang.Object>(Android.Runtime.JNIEnv.CallObjectMethod(((global::Java.Lang.Object)adRequest).Handle, method_get_agent_string), Android.Runtime.JniHandleOwnership.TransferLocalRef);
+            var adRequestClass = Android.Runtime.JNIEnv.GetObjectClass(adRequest.Handle);
+            var method_get_agent_string = Android.Runtime.JNIEnv.GetMethodID(adRequestClass, "zzds", "()Lcom/google/android/gms/internal/ads/zzzk;");
+            var nework_extras_bundle = global::Java.Lang.Object.GetObject<global::Java.Lang.Object>(Android.Runtime.JNIEnv.CallObjectMethod(adRequest.Handle, method_get_agent_string), Android.Runtime.JniHandleOwnership.TransferLocalRef);
 
             var zzakj = Android.Runtime.JNIEnv.FindClass("com/google/android/gms/internal/ads/zzakj");
 
@@ -178,8 +178,8 @@ namespace Alnofen.Droid.Ads.Interstitial
             var method_zza = Android.Runtime.JNIEnv.GetMethodID(zzakj, "zza", "(Lcom/google/android/gms/internal/ads/zzzk;Lcom/google/android/gms/ads/AdLoadCallback;)V");
 
             Android.Runtime.JNIEnv.CallVoidMethod(MyZzakj, method_zza,
-                new Android.Runtime.JValue((global::Java.Lang.Object)nework_extras_bundle),
-                new Android.Runtime.JValue((global::Java.Lang.Object)Callback)
+                new Android.Runtime.JValue(nework_extras_bundle),
+                new Android.Runtime.JValue(Callback)
                 );
 
         }

@@ -84,9 +84,7 @@ namespace Alnofen.Droid.Ads.NativeAdvanced
 
                 builder.WithAdListener(listener);
 
-                AdRequest.Builder AdRequestBuilder = new AdRequest.Builder();
-
-                builder.Build().LoadAd(AdRequestBuilder.Build());
+                builder.Build().LoadAd(new AdRequest.Builder().Build());
             });
         }
 
