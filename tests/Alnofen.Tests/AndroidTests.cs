@@ -79,24 +79,25 @@ namespace Alnofen.Tests
             Assert.False(File.Exists(temp));
             Assert.True(File.Exists(kept));
             var saved = Directory.GetFiles(Path.Combine(Phone.DeviceFolder, "Pictures")).Single();
-            Assert.Equal("Art.jpg", Path.GetFileName(saved));
+            Assert.Equal("Art.png", Path.GetFileName(saved));
             Assert.Equal(SkiaSharp.SKBitmap.DecodeBounds(saved).Width, storage.GetResource("alnofenartboard1").Width);
             Assert.Equal("saved to gallery: " + Path.GetRelativePath(Phone.DeviceFolder, saved), Phone.TakeLog().Single());
         }
 
         [Fact]
-        public void TheCompletionListenerPassesOnTheFinishedTask()
+        public void TheCompletionListenerPassesOnTheFinishedTaskToItsOwnSubscribersOnly()
         {
             FreshDevice();
-            Android.Gms.Tasks.Task completed = null;
-            EventHandler<Android.Gms.Tasks.Task> handler = (s, task) => completed = task;
-            CompletionListener<string>.Complete += handler;
+            Android.Gms.Tasks.Task completed = null, other = null;
+            var listener = new CompletionListener<string>();
+            listener.Complete += (s, task) => completed = task;
+            new CompletionListener<string>().Complete += (s, task) => other = task;
 
             var id = FirebaseInstallations.Instance.GetId();
-            new CompletionListener<string>().OnComplete(id);
-            CompletionListener<string>.Complete -= handler;
+            listener.OnComplete(id);
 
             Assert.Same(id, completed);
+            Assert.Null(other);
             Assert.Equal(File.ReadAllText(Path.Combine(Phone.DeviceFolder, "installation-id")), completed.Result.ToString());
         }
     }

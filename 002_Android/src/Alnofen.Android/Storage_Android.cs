@@ -66,6 +66,7 @@ namespace Alnofen.Droid
             var parcelFileDescriptor = Android.App.Application.Context.ContentResolver.OpenFileDescriptor(uri, "r");
             var fileDescriptor = parcelFileDescriptor.FileDescriptor;
             var image = BitmapFactory.DecodeFileDescriptor(fileDescriptor);
+            parcelFileDescriptor.Close();
             SaveImage(image, Android.App.Application.Context, "", desiredName);
         }
 
@@ -101,7 +102,7 @@ namespace Alnofen.Droid
                 {
                     directory.Mkdirs();
                 }
-                var file = new Java.IO.File(directory, System.IO.Path.GetFileNameWithoutExtension(fileName) + "_" + Java.Lang.JavaSystem.CurrentTimeMillis() + ".jpg");
+                var file = new Java.IO.File(directory, System.IO.Path.GetFileNameWithoutExtension(fileName) + "_" + Java.Lang.JavaSystem.CurrentTimeMillis() + ".png");
                 saveImageToStream(bitmap, new FileStream(file.AbsolutePath, FileMode.CreateNew));
                 if (file.AbsolutePath != null)
                 {
@@ -115,7 +116,7 @@ namespace Alnofen.Droid
         private ContentValues contentValues()
         {
             var values = new ContentValues();
-            values.Put(MediaStore.Images.ImageColumns.MimeType, "image/jpg");
+            values.Put(MediaStore.Images.ImageColumns.MimeType, "image/png");
             values.Put(MediaStore.Images.ImageColumns.DateAdded, Java.Lang.JavaSystem.CurrentTimeMillis() / 1000);
             values.Put(MediaStore.Images.ImageColumns.DateTaken, Java.Lang.JavaSystem.CurrentTimeMillis());
             return values;
@@ -132,6 +133,8 @@ namespace Alnofen.Droid
                 }
                 catch (Java.Lang.Exception)
                 {
+                    outputStream.Close();
+                    throw;
                 }
             }
         }

@@ -44,6 +44,11 @@ namespace Android.OS
         }
 
         public Java.IO.FileDescriptor FileDescriptor { get; }
+
+        /// <summary>Nothing is held open here: the descriptor is the file's path.</summary>
+        public void Close()
+        {
+        }
     }
 
     public static class Environment

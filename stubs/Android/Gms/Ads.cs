@@ -151,6 +151,10 @@ namespace Android.Gms.Ads
         public void Resume()
         {
         }
+
+        public void Destroy()
+        {
+        }
     }
 
     public class AdView : BaseAdView

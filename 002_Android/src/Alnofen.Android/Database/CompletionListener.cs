@@ -5,8 +5,8 @@ namespace Alnofen.Droid.Database
 {
     public class CompletionListener<T> : Java.Lang.Object, IOnCompleteListener, IOnFailureListener
     {
-        public static event EventHandler<Task> Complete;
-        public static event EventHandler<Java.Lang.Exception> Failed;
+        public event EventHandler<Task> Complete;
+        public event EventHandler<Java.Lang.Exception> Failed;
 
         public void OnComplete(Task task)
         {
@@ -15,6 +15,7 @@ namespace Alnofen.Droid.Database
 
         public void OnFailure(Java.Lang.Exception e)
         {
+            Failed?.Invoke(this, e);
         }
 
         public CompletionListener()

@@ -55,7 +55,7 @@ namespace Alnofen.Droid.DeviceInfo
             {
                 FirebaseAnalytics analytics = FirebaseAnalytics.GetInstance(Android.App.Application.Context);
                 Bundle bundle = new Bundle();
-                bundle.PutString(paramName, ParamValue.ToString());
+                bundle.PutString(paramName, ParamValue?.ToString());
                 analytics.LogEvent(eventName, bundle);
             }
             catch
@@ -73,7 +73,7 @@ namespace Alnofen.Droid.DeviceInfo
                 foreach (string key in Params.Keys)
                 {
                     Params.TryGetValue(key, out object value);
-                    bundle.PutString(key, value.ToString());
+                    bundle.PutString(key, value?.ToString());
                 }
                 analytics.LogEvent(eventName, bundle);
             }

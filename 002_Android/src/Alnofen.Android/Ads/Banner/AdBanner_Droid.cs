@@ -190,6 +190,7 @@ namespace CrossApp.Droid.Ads.Banner
             Debug.Print("Sending android ad request");
 
             var adSize = GetAdSize();
+            adView?.Destroy();
             adView = new Android.Gms.Ads.AdView(Context) { AdSize = adSize, AdUnitId = AdId, AdListener = BannerListener };
             adView.SetLayerType(Android.Views.LayerType.Software, null);
 

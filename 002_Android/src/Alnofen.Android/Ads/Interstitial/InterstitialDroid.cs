@@ -79,6 +79,7 @@ namespace Alnofen.Droid.Ads.Interstitial
         {
             MyAnalytics.TrackEvent("Interstitial Ad Fialed to show fullscreen");
             Adloaded = false;
+            Load(Common.InterstitialUnitID);
             if (displayTask != null)
             {
                 displayTask.TrySetResult(true);
