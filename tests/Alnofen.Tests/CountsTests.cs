@@ -34,6 +34,12 @@ namespace Alnofen.Tests
             var love = hymn.FindIndex(l => l.StartsWith("[LoveButton"));
             Assert.Equal("[LoveButton (red_love)]", hymn[love]);
             Assert.Equal("4", hymn[love + 1]);
+
+            // an upload that fails keeps the counts it could not send: the view of the run above
+            File.WriteAllText(phone.ServerFile, "unreachable");
+            phone.Run("wait 1");
+            var views = (string)JObject.Parse(File.ReadAllText(Path.Combine(phone.DeviceFolder, "preferences.json")))["LocalViews"];
+            Assert.Equal(1, (long)JObject.Parse(views)["1"]);
         }
 
         [Fact]

@@ -68,6 +68,19 @@ namespace Alnofen.Tests
         }
 
         [Fact]
+        public void ASaveThatFailsSaysSoAndTakesTheLoadingAway()
+        {
+            var phone = new HostRun();
+            File.WriteAllText(Path.Combine(phone.DeviceFolder, "Pictures"), "a file where the folder goes");
+            var screen = phone.Run("answer Keep Ads", "tab Inspiration", "tap Download", "answer Ok");
+
+            var failed = HostRun.After(screen, "answer Ok");
+            Assert.Contains("device: toast: File not downloaded", failed);
+            Assert.DoesNotContain("No permission", failed);
+            Assert.DoesNotContain("loading:", failed);
+        }
+
+        [Fact]
         public void NotificationsFollowTheSwitchAndATapOpensInspiration()
         {
             var phone = new HostRun();

@@ -20,7 +20,7 @@ namespace Alnofen.Tests
     ""u2"": { ""Username"": ""Ben"", ""ContriCoin"": 30, ""LatestTime"": ""2026-03-01T00:00:00+00:00"" },
     ""u3"": { ""Username"": ""Cat"", ""ContriCoin"": 12, ""LatestTime"": ""2026-02-01T00:00:00+00:00"" }
   },
-  ""Purchases"": { ""p1"": { ""Contributions"": 7 } },
+  ""Purchases"": { ""p1"": { ""Contributions"": 7, ""PurchaseDate"": ""2026-04-01T00:00:00+00:00"" } },
   ""Broken"": { ""b1"": { ""ContriCoin"": ""lots"", ""LatestTime"": ""2026-05-01T00:00:00+00:00"" } }
 }";
 
@@ -94,6 +94,8 @@ namespace Alnofen.Tests
             Assert.Equal(new[] { "p1" }, (await DatabaseManager.ReadLocalData<PurchaseInfo>("Purchases", "PurchaseId")).Select(p => p.PurchaseId));
             var latest = await DatabaseManager.ReadOnlineDataLatest<Users>("Users", "LatestTime", new DateTimeOffset(2026, 1, 15, 0, 0, 0, TimeSpan.Zero));
             Assert.Equal(new[] { "u3", "u2" }, latest.Select(u => u.DocumentName));
+            var bought = await DatabaseManager.ReadOnlineDataLatest<PurchaseInfo>("Purchases", "PurchaseDate", new DateTimeOffset(2026, 3, 1, 0, 0, 0, TimeSpan.Zero), "PurchaseId");
+            Assert.Equal(new[] { "p1" }, bought.Select(p => p.PurchaseId));
 
             var searches = new Dictionary<string, long> { { "3", 2 } };
             var id = await DatabaseManager.AddDocument(new Users { Username = "Dan", ContriCoin = 1, SearchNums = searches }, "Users");

@@ -60,7 +60,7 @@ namespace Alnofen.Tests
         public void BadNamesAndSystemGroupsAreRefusedAndASystemGroupOpensItsSubGroups()
         {
             var screen = new HostRun().Run("answer Keep Ads", "tab Favourites", "tap AddGroupButton",
-                "type GroupNameEntry ", "tap SaveBttn", "answer Ok", "type GroupNameEntry Defaulf group", "tap SaveBttn",
+                "tap SaveBttn", "answer Ok", "type GroupNameEntry Defaulf group", "tap SaveBttn",
                 "answer Ok", "tap Cancelbutton", "swipe Thelist 0 Delete", "swipe Thelist 1 Rename", "swipe Thelist 1 Delete",
                 "select Thelist 1", "select TheCustomSystemlist 0", "back", "back", "tab Search", "tab Favourites");
 

@@ -139,6 +139,16 @@ namespace Alnofen.Tests
         }
 
         [Fact]
+        public void ALikeCountJustUnderAMillionShowsInThousands()
+        {
+            var server = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server-sample.json")));
+            server["SothoHymns"]["1"]["Likes"] = 999999;
+            var screen = new HostRun(server.ToString()).Run("answer Keep Ads", "select Thelist 0");
+
+            Assert.Contains("999k", HostRun.After(screen, "select Thelist 0"));
+        }
+
+        [Fact]
         public void UnlikingNeverTakesTheCountBelowZero()
         {
             var folder = Directory.CreateTempSubdirectory("alnofen-hymnview-").FullName;

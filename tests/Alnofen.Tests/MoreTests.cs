@@ -107,6 +107,30 @@ namespace Alnofen.Tests
             Assert.Equal("Issue", (string)sent["MessageType"]);
             Assert.Equal("me@example.com", (string)sent["ContactInfo"]);
             Assert.False((bool)sent["Solved"]);
+
+            File.WriteAllText(phone.ServerFile, "unreachable");
+            screen = phone.Run("answer Remind me later.", "tab More", "tap Help and Feedback", "tap Issue",
+                "type EntryComment Hymn 4 is missing", "tap SendButton");
+            Assert.Contains("dialog: Message not Sent", HostRun.After(screen, "tap SendButton"));
+        }
+
+        [Fact]
+        public void AThankYouForATipCanBeCancelledAtEitherPrompt()
+        {
+            string screen;
+            var purchase = new InAppBillingPurchase { Id = "1", ProductId = "7contributioncoins", PurchaseToken = "t", State = PurchaseState.Purchased };
+            lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Add(purchase);
+            try
+            {
+                screen = new HostRun().RunHere("answer Keep Ads", "tab More", "tap Tip Developers", "tap Buy7Contri", "answer yes",
+                    "answer Cancel");
+            }
+            finally
+            {
+                lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Remove(purchase);
+            }
+            Assert.Contains("dialog: Your Message of support", HostRun.After(screen, "answer yes"));
+            Assert.DoesNotContain("dialog:", HostRun.After(screen, "answer Cancel"));
         }
 
         [Fact]
@@ -125,7 +149,7 @@ namespace Alnofen.Tests
         }
 
         [Fact]
-        public void TheRateQuestionsYesOpensTheStore()
+        public void TheRateQuestionsYesOpensTheStoreAndARatedAppIsNotAskedAgain()
         {
             var phone = new HostRun();
             phone.Run("answer Keep Ads");
@@ -133,6 +157,15 @@ namespace Alnofen.Tests
 
             Assert.Contains("dialog: Would you like to rate the App?", screen);
             Assert.Contains("device: opened: android.intent.action.VIEW market://details?id=", HostRun.After(screen, "answer Yes"));
+
+            // once rated, the fourth start asks about ads only
+            phone = new HostRun();
+            phone.Run("answer Keep Ads");
+            phone.Run("answer I have already rated.");
+            phone.Run();
+            screen = phone.Run("answer Keep Ads");
+            Assert.DoesNotContain("rate the App", screen);
+            Assert.Contains("dialog: Use of Ads", screen);
         }
 
         [Fact]

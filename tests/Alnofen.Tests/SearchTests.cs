@@ -47,12 +47,16 @@ namespace Alnofen.Tests
         {
             var phone = new HostRun();
             var screen = phone.Run("answer Keep Ads", "tab Search", "type Searchbar 10", "search Searchbar", "back",
-                "type Searchbar tumelo", "search Searchbar");
+                "type Searchbar tumelo", "search Searchbar", "type Searchbar 12345678901", "search Searchbar");
 
             Assert.Contains("page: Kgotso Hodimo (HymnView)", HostRun.After(screen, "search Searchbar"));
-            var text = HostRun.After(screen, "search Searchbar", -1);
+            var text = HostRun.After(screen, "search Searchbar", 1);
             Assert.Contains("page: (SearchView)", text);
             Assert.Contains("aleluya *tumelo*", text);
+            // a number too long to be a hymn's is searched as text
+            var tooLong = HostRun.After(screen, "search Searchbar", 2);
+            Assert.DoesNotContain("app error", tooLong);
+            Assert.Contains("SearchListView (0 items)", tooLong);
         }
 
         [Fact]

@@ -28,6 +28,7 @@ namespace Alnofen.Tests
             var screen = phone.Run("answer Keep Ads", "answer DOWNLOAD");
 
             Assert.Contains("dialog: No Hymns Found", HostRun.After(screen, "answer DOWNLOAD"));
+            Assert.DoesNotContain("loading:", HostRun.After(screen, "answer DOWNLOAD"));
             Assert.DoesNotContain("app error", screen);
         }
     }

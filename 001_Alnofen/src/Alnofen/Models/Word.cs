@@ -132,7 +132,8 @@ namespace Alnofen.Models
         {
             if (num != "")
             {
-                return int.Parse(Regex.Match(num, @"\d+").Value);
+                int.TryParse(Regex.Match(num, @"\d+").Value, out int number);
+                return number;
             }
             return 0;
         }

@@ -48,6 +48,7 @@ namespace Alnofen.Core.Favourite
                     g.GroupName = data[0].Trim();
                     g.HasSubGroup = false;
                     g.AssociatedHymns = new List<Hymn>();
+                    g.Type = $"{0} hymns";
                     Groups.Add(g);
                 }
 
@@ -126,11 +127,12 @@ namespace Alnofen.Core.Favourite
             foreach(FaveGroup f in Groups)
             {
                 f.AssociatedHymns.RemoveAll(x => x.Identifier == id);
+                f.Type = $"{f.AssociatedHymns.Count} hymns";
             }
             SaveGroupInfo();
         }
 
-        public static void AddHymnInGroup(string groupName, string id)
+        public static bool AddHymnInGroup(string groupName, string id)
         {
             try
             {
@@ -155,8 +157,9 @@ namespace Alnofen.Core.Favourite
                     Groups.Add(g);
                 }
                 SaveGroupInfo();
+                return true;
             }
-            catch { }
+            catch { return false; }
 
         }
 

@@ -65,7 +65,7 @@ namespace Alnofen.Core.HymnManagement
             LocalViews = AppSettings.LocalViews;
         }
 
-        public static async void UpdateLocalChangesToServer()
+        public static async Task UpdateLocalChangesToServer()
         {
             refreshinfo();
 
@@ -135,7 +135,18 @@ namespace Alnofen.Core.HymnManagement
 
             foreach (var HymnId in HymnIds.Keys)
             {
-                 await DatabaseOperation.WriteIncreament(HymnsServerCollectionName, HymnId, HymnIds[HymnId]);
+                 if (!await DatabaseOperation.WriteIncreament(HymnsServerCollectionName, HymnId, HymnIds[HymnId]))
+                 {
+                     //Keep the changes that were not sent for the next upload
+                     foreach (var change in HymnIds[HymnId])
+                     {
+                         var local = change.Key == "Likes" ? LocalLikes : change.Key == "Searches" ? LocalSearches : LocalViews;
+                         local[HymnId] = (local.ContainsKey(HymnId) ? local[HymnId] : 0) + change.Value;
+                     }
+                     AppSettings.LocalLikes = LocalLikes;
+                     AppSettings.LocalSearches = LocalSearches;
+                     AppSettings.LocalViews = LocalViews;
+                 }
             }
         }
 

@@ -178,7 +178,8 @@ namespace Alnofen.Core.ImageSnap
                 imageheight = c * imagewidth;
 
                 var imageInfo = new SKSizeI((int)imagewidth, (int)imageheight);
-                resizedBitmap = resizedBitmap.Resize(imageInfo, SKFilterQuality.High);
+                using (var original = resizedBitmap)
+                    resizedBitmap = original.Resize(imageInfo, SKFilterQuality.High);
             }
 
             double verticalMargin = 0.2 * imageheight;
@@ -193,7 +194,8 @@ namespace Alnofen.Core.ImageSnap
                 imagewidth = a * imageheight ;
               
                 var imageInfo = new SKSizeI((int)imagewidth, (int)imageheight);
-                resizedBitmap = resizedBitmap.Resize(imageInfo, SKFilterQuality.High);
+                using (var original = resizedBitmap)
+                    resizedBitmap = original.Resize(imageInfo, SKFilterQuality.High);
             }
 
 
@@ -265,6 +267,11 @@ namespace Alnofen.Core.ImageSnap
             canvas.Dispose();
             TextPaint.Dispose();
             sktypeface.Dispose();
+            HandlePaint.Dispose();
+            sktypeface2.Dispose();
+            TitlePaint.Dispose();
+            sktypeface3.Dispose();
+            resource?.Dispose();
             bitmap.Dispose();
             resizedBitmap.Dispose();
         }

@@ -28,7 +28,7 @@ namespace Alnofen.Core.LocalData
             {
                 return ReloadUsers();
             }
-                    );
+                    ).Unwrap().ContinueWith(task => MyAnalytics.TrackCrash(task.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
         private static void MigrateSomeUsers(List<Models.Users> users)
         {

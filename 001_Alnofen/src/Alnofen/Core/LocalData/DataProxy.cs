@@ -46,7 +46,7 @@ namespace Alnofen.Core.LocalData
             }
             UsersListBusy = true;
             AllUsers.Add(user);
-            TempAllUsers = AllUsers;
+            TempAllUsers = new List<Users>(AllUsers);
             UpdateOnlineUsers(AllUsers);
             UsersListBusy = false;
         }
@@ -63,7 +63,7 @@ namespace Alnofen.Core.LocalData
         {
             UsersListBusy = true;
             AllUsers[index] = user;
-            TempAllUsers = AllUsers;
+            TempAllUsers = new List<Users>(AllUsers);
             UpdateOnlineUsers(new List<Users>(AllUsers));
             UsersListBusy = false;
         }

@@ -149,9 +149,10 @@ namespace Alnofen.Core.LocalData
         {
             AvailableVerses = AllVerses.Where((p) => OurDailyVerses.All((p2) => p2.HymnVerse != p.HymnVerse)).ToList(); ;
         }
+        private static readonly Random Randomizer = new Random();
         private static DailyHymn RemoveRandomHymn(ref List<DailyHymn> list)
         {
-            var random = new Random().Next(list.Count);
+            var random = Randomizer.Next(list.Count);
             var item = list[random];
             list.RemoveAt(random);
             return item;

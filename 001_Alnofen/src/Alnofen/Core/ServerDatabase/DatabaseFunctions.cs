@@ -356,7 +356,7 @@ namespace Alnofen.Core.ServerDatabase
 
         }
 
-        public static async Task WriteIncreament(string CollectionName, string documentId, Dictionary<string,long> propValues)
+        public static async Task<bool> WriteIncreament(string CollectionName, string documentId, Dictionary<string,long> propValues)
         {
             var con = CrossFirebaseFirestore.Current;
             try
@@ -370,11 +370,11 @@ namespace Alnofen.Core.ServerDatabase
                 await con
                     .GetDocument(CollectionName + "/" + documentId)
                     .UpdateDataAsync(props);
-           
+                return true;
             }
             catch (Exception ex)
             {
-
+                return false;
             }
 
         }

@@ -110,7 +110,7 @@ namespace Alnofen.Core.ServerDatabase
             {
 				var users=  (await CrossFirebaseFirestore.Current
 				.GetCollection(collectionName)
-				.WhereGreaterThan("LatestTime",LatestTime) // this is the latest time registered locally in this user's phone
+				.WhereGreaterThan(LatestTimePropertyName,LatestTime) // this is the latest time registered locally in this user's phone
 				.GetDocumentsAsync<T>(Source.Server)).Documents.ToList();
 
 				var usrs = new List<T>();

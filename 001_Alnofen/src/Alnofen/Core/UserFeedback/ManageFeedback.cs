@@ -30,7 +30,10 @@ namespace Alnofen.Core.UserFeedback
 
             //Not Yet solved
             feedbackmessage.Solved = false;
-            await ServerDatabase.DatabaseOperation.AddDocumentToCollectionAutoId<Feedback>("Feedback", feedbackmessage);
+            if (await ServerDatabase.DatabaseOperation.AddDocumentToCollectionAutoId<Feedback>("Feedback", feedbackmessage) == "")
+            {
+                throw new System.Exception("The feedback could not be sent");
+            }
             return true;
         }
 

@@ -86,7 +86,7 @@ namespace Alnofen.Core.UserManagement
             long cleanlikes = likes;
             string Likes;
 
-            if (likes > 999 && likes < 999999)
+            if (likes > 999 && likes <= 999999)
             { //Kilos
                 likes /= 1000;
                 Likes = $"{likes}k";
@@ -134,7 +134,7 @@ namespace Alnofen.Core.UserManagement
                 return;
             }
 
-            HymnManager.UpdateLocalChangesToServer();
+            await HymnManager.UpdateLocalChangesToServer();
         }
 
         public static async Task<string> CurrentDeviceId()

@@ -76,7 +76,7 @@ namespace Alnofen.Views.PageViews
         {
             try
             {
-                string groupsName = GroupNameEntry.Text.Trim();
+                string groupsName = (GroupNameEntry.Text ?? "").Trim();
 
                 var nameExist = Core.Favourite.FavouriteManager.IsGroupNameTaken(groupsName);
 
@@ -104,7 +104,7 @@ namespace Alnofen.Views.PageViews
             }
             catch
             {
-                
+                UserDiologs.Alert("Group not created", "The group could not be created, please try again", this, "Ok");
             }
 
         }

@@ -162,7 +162,7 @@ namespace Alnofen.Views.PageViews
             }
             catch
             {
-
+                await UserDiologs.Alert("Message not Sent", "Please check your internet connection and try again", this, "Ok");
             }
                        
 

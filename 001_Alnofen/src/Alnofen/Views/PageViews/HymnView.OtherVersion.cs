@@ -153,6 +153,7 @@ namespace Alnofen.Views.PageViews
                     catch (System.Exception ex)
                     {
                         Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new System.Collections.Generic.Dictionary<string, string> {});
+                        return;
                     }
 
                     FavouriteImageSource = "baseline_star_black_18";
@@ -285,6 +286,7 @@ namespace Alnofen.Views.PageViews
                         catch (System.Exception ex)
                         {
                             Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new System.Collections.Generic.Dictionary<string, string> {});
+                            return;
                         }
 
                         FavouriteImageSource = "baseline_star_black_18";

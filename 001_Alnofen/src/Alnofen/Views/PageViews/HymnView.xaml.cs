@@ -558,8 +558,8 @@ namespace Alnofen.Views.PageViews
         {
             if (e.SelectedItem == null) return;
             Thelist.SelectedItem = null;
-            FavouriteManager.AddHymnInGroup((e.SelectedItem as FaveGroup).GroupName, songNum.Text);
-            FavouritingHymn();
+            if (FavouriteManager.AddHymnInGroup((e.SelectedItem as FaveGroup).GroupName, songNum.Text))
+                FavouritingHymn();
             HideSaveFrame();
         }
 
@@ -568,8 +568,8 @@ namespace Alnofen.Views.PageViews
         {
             if (!string.IsNullOrEmpty(GroupNameEntry.Text))
             {
-                FavouriteManager.AddHymnInGroup(GroupNameEntry.Text, songNum.Text);
-                FavouritingHymn();
+                if (FavouriteManager.AddHymnInGroup(GroupNameEntry.Text, songNum.Text))
+                    FavouritingHymn();
                 HideGroupAdderframe();
             }
             else

@@ -229,7 +229,8 @@ namespace Alnofen.Views.PageViews
             }
             catch
             {
-                UserDiologs.ToastNotification("File not downloaded. No permission granted", new TimeSpan(0, 0, 0, 4));
+                UserDiologs.HideLoading();
+                UserDiologs.ToastNotification("File not downloaded", new TimeSpan(0, 0, 0, 4));
             }
 
         }

@@ -57,7 +57,7 @@ namespace Alnofen.Views.PageViews
             
             await UpdateApp();
             
-            if (AppSettings.AppUsageCount % 2 == 0)
+            if (AppSettings.AppUsageCount % 2 == 0 && !AppSettings.AppRatedInStore)
                 await ShowRatePopup();
         }
 
@@ -114,6 +114,10 @@ namespace Alnofen.Views.PageViews
                     AppSettings.AppRatedInStore = true;
                     Print("User has rated");
                 }
+                else if (answer == negativeAnswer)
+                {
+                    AppSettings.AppRatedInStore = true;
+                }
             }
             catch { }
         }
@@ -142,6 +146,7 @@ namespace Alnofen.Views.PageViews
                     }
                     else
                     {
+                        HideLoading();
                         DownloadHymns();
                     }
                 }

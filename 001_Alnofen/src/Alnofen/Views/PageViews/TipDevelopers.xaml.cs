@@ -60,7 +60,7 @@ namespace Alnofen.Views.PageViews
         {
             string name = await DisplayPromptAsync("Your Username", "Provide us with your Name which will be posted on the Wall of Thanks", "OK", "Cancel", "Enter username here...");
 
-            if (name == null || name == "" || name.Length < 1)
+            if (name != null && (name == "" || name.Length < 1))
             {
                 UserDiologs.ToastNotification("Username Invalid, please provide a valid username", new System.TimeSpan(0, 0, 0, 2));
                 await RequestUserName();
@@ -76,7 +76,7 @@ namespace Alnofen.Views.PageViews
         {
             string message = await DisplayPromptAsync("Your Message of support", "Please write your message of support", "OK", "Cancel", "Write your message here...");
 
-            if (message == null || message == "" || message.Length < 1)
+            if (message != null && (message == "" || message.Length < 1))
             {
 
 
@@ -92,7 +92,9 @@ namespace Alnofen.Views.PageViews
         async Task ManageFeedback()
         {
             await RequestMessage();
+            if (UserMessage == null) return;
             await RequestUserName();
+            if (UserName == null) return;
             Debug.Print(UserMessage);
             Debug.Print(UserName);
             UserManager.MainUser.Username = UserName;
