@@ -5,7 +5,6 @@ using Alnofen.Droid;
 using Alnofen.Droid.Database;
 using Alnofen.Services;
 using Firebase.Installations;
-using Plugin.InAppBilling;
 using Stubs.Phone;
 using Xamarin.Forms;
 using Xunit;
@@ -44,17 +43,8 @@ namespace Alnofen.Tests
         [Fact]
         public void NoBannerLoadsAtAResumeOnceAdsAreRemoved()
         {
-            string screen;
-            var purchase = new InAppBillingPurchase { Id = "1", ProductId = "adremoval", PurchaseToken = "t", State = PurchaseState.Purchased };
-            lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Add(purchase);
-            try
-            {
-                screen = new HostRun().RunHere("answer Keep Ads", "tab More", "tap Settings", "tap RemoveAllAdsButton", "answer Ok", "sleep", "resume");
-            }
-            finally
-            {
-                lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Remove(purchase);
-            }
+            var screen = new HostRun().RunHereOwning("adremoval", "answer Keep Ads", "tab More", "tap Settings", "tap RemoveAllAdsButton",
+                "answer Ok", "sleep", "resume");
             Assert.Contains("dialog: Purchase Success", HostRun.After(screen, "tap RemoveAllAdsButton"));
             Assert.DoesNotContain("banner ad loaded", HostRun.After(screen, "resume"));
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Plugin.InAppBilling;
 
 namespace Alnofen.Tests
 {
@@ -54,6 +55,21 @@ namespace Alnofen.Tests
                 Console.SetError(error);
             }
             return screen.ToString();
+        }
+
+        /// <summary>RunHere while the store holds a purchase of the product, a call of the test's own.</summary>
+        public string RunHereOwning(string productId, params string[] commands)
+        {
+            var purchase = new InAppBillingPurchase { Id = "1", ProductId = productId, PurchaseToken = "t", State = PurchaseState.Purchased };
+            lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Add(purchase);
+            try
+            {
+                return RunHere(commands);
+            }
+            finally
+            {
+                lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Remove(purchase);
+            }
         }
 
         /// <summary>Runs the app once with these commands (one a line); `quit` is added at the end.</summary>

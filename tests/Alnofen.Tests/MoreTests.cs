@@ -117,18 +117,8 @@ namespace Alnofen.Tests
         [Fact]
         public void AThankYouForATipCanBeCancelledAtEitherPrompt()
         {
-            string screen;
-            var purchase = new InAppBillingPurchase { Id = "1", ProductId = "7contributioncoins", PurchaseToken = "t", State = PurchaseState.Purchased };
-            lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Add(purchase);
-            try
-            {
-                screen = new HostRun().RunHere("answer Keep Ads", "tab More", "tap Tip Developers", "tap Buy7Contri", "answer yes",
-                    "answer Cancel");
-            }
-            finally
-            {
-                lock (CrossInAppBilling.TestPurchases) CrossInAppBilling.TestPurchases.Remove(purchase);
-            }
+            var screen = new HostRun().RunHereOwning("7contributioncoins", "answer Keep Ads", "tab More", "tap Tip Developers",
+                "tap Buy7Contri", "answer yes", "answer Cancel");
             Assert.Contains("dialog: Your Message of support", HostRun.After(screen, "answer yes"));
             Assert.DoesNotContain("dialog:", HostRun.After(screen, "answer Cancel"));
         }
